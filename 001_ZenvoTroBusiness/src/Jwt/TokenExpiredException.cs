@@ -1,0 +1,9 @@
+namespace ZenvoTro.Business.Jwt
+{
+    /// <summary>
+    /// A <see cref="TokenValidationException"/> thrown when the token access time is expired.
+    /// </summary>
+    public class TokenExpiredException : TokenValidationException
+    {
+    }
+}

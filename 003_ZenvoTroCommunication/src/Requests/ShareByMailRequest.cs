@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using ZenvoTro.Communication.DTO;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace ZenvoTro.Communication.Requests
+{
+    [HttpRequest("POST", "postfiles", "v1/sharings", HandleRequestPropertiesAs.Body)]
+    internal class ShareByMailRequest: IRequest
+    {
+        [JsonProperty("itemIds")]
+        public IList<string> ItemIds { get; set; }
+
+        [JsonProperty("recipients")]
+        public IList<ShareRecipientDTO> Recipients { get; set; }
+
+        [JsonProperty("message", DefaultValueHandling = DefaultValueHandling.Ignore)]
+        public string Message { get; set; }
+
+        [JsonProperty("subject", DefaultValueHandling = DefaultValueHandling.Ignore)]
+        public string Subject { get; set; }
+
+        [JsonProperty("type")]
+        [JsonConverter(typeof(StringEnumConverter))]
+        public SharingTypeDTO ShareType { get; set; }
+
+        [JsonProperty("mode")]
+        [JsonConverter(typeof(StringEnumConverter))]
+        public SharingModeDTO ShareMode { get; set; }
+
+        [JsonProperty("options", DefaultValueHandling = DefaultValueHandling.Ignore)]
+        public ShareByMailOptionsDTO Options { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+using ZenvoTro.Communication.DTO;
+using Newtonsoft.Json;
+using System;
+using System.Net.Http;
+
+namespace ZenvoTro.Communication.Requests
+{
+    /// <summary>
+    /// Request to upload a file
+    /// </summary>
+    [HttpRequest("POST", "postfiles", "v1/io/items/{ParentId}")]
+    [HttpHeader("X-Last-Modification-Date", "{ModificationDateUtc:yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffK}")]
+    [HttpHeader("X-Upload-Id", "{UploadId}")]
+    internal class UploadRequest : IRequest<ItemDTO>
+    {
+        [JsonIgnore]
+        public string ParentId { get; set; }
+
+        /// <summary>
+        /// Gets or sets the modification date (UTC)
+        /// when the item is created or updated, to restore the modification date on the client side.
+        /// </summary>
+        [JsonIgnore]
+        public DateTime? ModificationDateUtc { get; set; }
+
+        [JsonIgnore]
+        public Guid UploadId { get; set; }
+    }
+}

@@ -1,0 +1,43 @@
+using ZenvoTro.Core.Configuration;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using System;
+using System.Reflection;
+
+namespace ZenvoTro.Configuration
+{
+	internal class SettingsContractResolver : DefaultContractResolver
+	{
+		private readonly ProtectedValueConverter _protectedValueConverter;
+
+		public SettingsContractResolver(ProtectedValueConverter protectedValueConverter)
+		{
+			_protectedValueConverter = protectedValueConverter;
+		}
+
+		protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+		{
+			var property = base.CreateProperty(member, memberSerialization);
+
+			if (member.GetCustomAttribute<ProtectAttribute>() != null)
+			{
+				if (GetMemberType(member) == typeof(string) || GetMemberType(member) == typeof(byte[]))
+				{
+					property.Converter = _protectedValueConverter;
+				}
+			}
+
+			return property;
+		}
+
+		private static Type GetMemberType(MemberInfo member)
+		{
+			if (member is PropertyInfo propertyInfo)
+				return propertyInfo.PropertyType;
+			else if (member is FieldInfo fieldInfo)
+				return fieldInfo.FieldType;
+			else
+				throw new ArgumentException(string.Format("Member {0} is not a property of field", member));
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace ZenvoTro.Core.Business.Asgard
+{
+    public enum LokiCustomizedResource
+    {
+        LogoFlex
+    }
+}

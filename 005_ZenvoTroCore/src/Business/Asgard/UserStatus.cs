@@ -1,0 +1,12 @@
+namespace ZenvoTro.Core.Business.Asgard
+{
+    public enum UserStatus
+    {
+        Unknown,
+        Internal,
+        Pending,
+        Closed,
+        Suspended,
+        Open
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZenvoTro.Core.Business.Asgard
+{
+    public enum UserVisibility
+    {
+        None,
+        Public,
+        Private
+    }
+}

@@ -1,0 +1,12 @@
+namespace ZenvoTro.Core.Business
+{
+    public enum AuthenticationType
+    {
+        None,
+        Basic,
+        Saml,
+        Kerberos,
+        Ntlm,
+        Anonymous
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZenvoTro.Core.Business
+{
+    public enum CollaborativeType
+    {
+        None,
+        Mine,
+        Theirs
+    }
+}

@@ -1,0 +1,28 @@
+namespace ZenvoTro.Core.Business.Exceptions
+{
+    public enum ServerExceptionDetail
+    {
+        NotEnoughDigits,
+        NotEnoughLetters,
+        NotEnoughLettersLower,
+        NotEnoughLettersUpper,
+        NotEnoughSpecialChars,
+        ForbiddenWord,
+        AlreadyUsed,
+        OldPasswordMismatch,
+        ContainsLogin,
+        UnauthorizedSharingType,
+        ContainsDuplicates,
+        InvalidValue,
+        GeneratedPassword,
+        Empty,
+        TooLong,
+        OutOfRange,
+        TooShort,
+        Inactive,
+        InvalidCharacters,
+        TooManyElements,
+        Required,
+        FolderCreation,
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ZenvoTro.Core.Business.Exceptions
+{
+    public class TooManyRequestsException : CommunicationException
+    {
+        public TooManyRequestsException(Exception inner) : base(inner != null ? inner.Message : "Too many requests", inner)
+        {
+        }
+    }
+}

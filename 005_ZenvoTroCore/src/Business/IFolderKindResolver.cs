@@ -1,0 +1,7 @@
+namespace ZenvoTro.Core.Business
+{
+    public interface IFolderKindResolver
+    {
+        FolderKind GetFolderKind(ItemInfo itemInfo);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZenvoTro.Core.Business
+{
+    public interface IMimeTypeResolver
+    {
+        string GetMimeTypeForExtension(string extension);
+    }
+}

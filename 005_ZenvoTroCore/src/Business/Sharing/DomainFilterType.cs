@@ -1,0 +1,8 @@
+namespace ZenvoTro.Core.Business.Sharing
+{
+    public enum DomainFilterType
+    {
+        Include,
+        Exclude
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZenvoTro.Core.Business.Sharing
+{
+    public class ShareByMultiLinkCreationOptions : ShareByLinkCreationOptions
+    {
+    }
+}

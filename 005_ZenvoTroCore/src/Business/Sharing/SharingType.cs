@@ -1,0 +1,14 @@
+namespace ZenvoTro.Core.Business.Sharing
+{
+    /// <summary>
+    /// Type of a share
+    /// </summary>
+    public enum SharingType
+    {
+        Classic,
+        ViewOnly,
+        DropBox,
+        Collaborative,
+        MultiLink
+    }
+}

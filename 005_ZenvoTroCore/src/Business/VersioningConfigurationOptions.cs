@@ -1,0 +1,7 @@
+namespace ZenvoTro.Core.Business
+{
+    public class VersioningConfigurationOptions
+    {
+        public VersioningMode Mode { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZenvoTro.Core.Communication
+{
+    public interface IBusinessCommunicationService
+    {
+        void InitializeDefaultContext();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ZenvoTro.Core.Communication
+{
+    public interface INetworkStatusMonitor : IDisposable
+    {
+        event EventHandler NetworkStatusChanged;
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZenvoTro.Core.Communication
+{
+    public class LastEventTags
+    {
+        public string FolderModification { get; set; }
+    }
+}

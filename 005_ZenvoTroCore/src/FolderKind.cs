@@ -1,0 +1,10 @@
+namespace ZenvoTro.Core
+{
+    public enum FolderKind
+    {
+        Folder,
+        CollaborationMine,
+        CollaborationTheirs,
+        Dropbox
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace ZenvoTro.Core
+{
+    public interface ICommandManagerService
+    {
+        void InvalidateRequerySuggested();
+        event EventHandler RequerySuggested;
+    }
+}

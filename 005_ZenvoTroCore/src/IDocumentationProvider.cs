@@ -1,0 +1,7 @@
+namespace ZenvoTro.Core
+{
+    public interface IDocumentationProvider
+    {
+        void OpenDocumentationWebsite();
+    }
+}

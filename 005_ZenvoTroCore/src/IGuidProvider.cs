@@ -1,0 +1,9 @@
+using System;
+
+namespace ZenvoTro.Core
+{
+    public interface IGuidProvider
+    {
+        Guid CreateGuid(); 
+    }
+}

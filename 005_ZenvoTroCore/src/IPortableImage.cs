@@ -1,0 +1,7 @@
+namespace ZenvoTro.Core
+{
+    public interface IPortableImage<out T> : IPortableImage
+    {
+        T Native { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace ZenvoTro.Core
+{
+    public interface IResourcesCustomization
+    {	
+        Task InitializeDefaultResourcesAsync();
+        Task InitializeRemoteCustomizationAsync();
+        void SetupAutoUpdate();
+    }
+}

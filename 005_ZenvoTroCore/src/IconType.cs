@@ -1,0 +1,11 @@
+namespace ZenvoTro.Core
+{
+    public enum IconType
+    {
+        None,
+        Error,
+        Question,
+        Warning,
+        Information
+    }
+}

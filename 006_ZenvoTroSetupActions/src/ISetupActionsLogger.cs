@@ -1,0 +1,7 @@
+namespace ZenvoTro.SetupActions
+{
+    public interface ISetupActionsLogger
+    {
+        void Log(string log);
+    }
+}

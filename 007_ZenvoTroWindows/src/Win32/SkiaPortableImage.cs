@@ -1,0 +1,34 @@
+using System.Drawing;
+using System.IO;
+using ZenvoTro.Core;
+using SkiaSharp;
+using SkiaSharp.Views.Desktop;
+
+namespace ZenvoTro.Windows.Win32
+{
+    internal class SkiaPortableImage : PortableImage<SKImage>
+    {
+        public static SkiaPortableImage Create(Icon icon)
+        {
+            SKImage skImage = SKImage.FromBitmap(icon.ToBitmap().ToSKBitmap());
+            return skImage != null ? new SkiaPortableImage(skImage) : null;
+        }
+        
+        public static SkiaPortableImage Create(Stream stream)
+        {
+            SKBitmap imageBitmap = SKBitmap.Decode(stream);
+            SKImage skImage = null;
+
+            if (imageBitmap != null)
+            {
+                skImage = SKImage.FromBitmap(imageBitmap);
+            }
+
+            return skImage != null ? new SkiaPortableImage(skImage) : null;
+        }
+        
+        protected SkiaPortableImage(SKImage native) : base(native)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelbeVia.App.Converters
+{
+	public enum ChipEnum
+	{
+		ToDo, Current, Done
+	}
+}

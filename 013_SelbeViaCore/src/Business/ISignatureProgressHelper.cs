@@ -1,0 +1,11 @@
+namespace SelbeVia.Core.Business
+{
+    public interface ISignatureProgressHelper
+    {
+        void RaiseNewStep(ProgressStep progressStep);
+        void RaiseSignDocument();
+        void RaiseDownloadedDocument();
+        void Initialize(int total);
+        void Dispose();
+    }
+}

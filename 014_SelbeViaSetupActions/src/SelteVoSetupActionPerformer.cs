@@ -1,0 +1,50 @@
+using CommandLine;
+using ZenvoTro.SetupActions;
+using System;
+using System.Net;
+
+namespace SelbeVia.SetupActions
+{
+    public class SelteVoSetupActionPerformer
+    {
+        public int Process(string[] args)
+        {
+            ISetupActionsLogger logger = new StandardOutputLogger();
+            logger.Log("launching SetupActions with parameters " + string.Join(" ", args));
+            logger.Log("CommandLine = " + Environment.CommandLine);
+            // Set default proxy credentials for all requests
+            WebRequest.DefaultWebProxy.Credentials = CredentialCache.DefaultNetworkCredentials;
+            if (!Parser.TryParse(args, out SelteVoSetupInfo setupInfo))
+            {
+                logger.Log("failed to parse command line");
+                return -1;
+            }
+            return PerformAction(setupInfo, logger);
+        }
+
+        public virtual int PerformAction(SelteVoSetupInfo setupInfo, ISetupActionsLogger logger)
+        {
+            try
+            {
+                switch (setupInfo.Action)
+                {
+                    case SelteVoSetupAction.SetGeneralInfo:
+                        SettingsService.SetGeneralInfo(setupInfo, logger);
+                        break;
+                    case SelteVoSetupAction.GenerateIssFiles:
+                        string[] setupActionNames = Enum.GetNames(typeof(SelteVoSetupAction));
+                        IssFilesGenerationService.GenerateIssFiles(typeof(SelteVoSetupInfo), setupActionNames, logger);
+                        break;
+                    default:
+                        throw new NotSupportedException("this action is not supported");
+                }
+                return 0;               
+            }
+            catch (Exception error)
+            {
+                logger.Log(error.ToString());
+                return -1;
+            }
+        }        
+    }
+}

@@ -1,0 +1,10 @@
+namespace SelbeVia.ViewModels.Services
+{
+    using System;
+
+    public interface ICursorService
+    {
+        IDisposable ShowWaitCursor();
+        void InvalidateCursor();
+    }
+}
