@@ -1,6 +1,5 @@
 using ZenvoTro.Core.Configuration;
 using ZenvoTro.Core.FileSystem;
-using ZenvoTro.Core.Linq;
 using ZenvoTro.Core.Security;
 using ZenvoTro.Core.Util;
 using Newtonsoft.Json;

@@ -233,18 +233,18 @@ namespace SelbeVia.Business
                 while (true)
                 {
                     _timer.Start();
-                    if ((info = await _signingCommunicationService.GetCollectStatusAsync(appCode, userCertificatePublicKey, _collect.Id, ct)).Status == CollectStatus.SignSuccess)
+                    if ((info = await _signingCommunicationService.GetCollectStatusAsync(appCode, userCertificatePublicKey, _collect.Id, ct)).Status == CollectStatus.Complete)
                     {
                         break;
                     }
 
-                    if (info.Status == CollectStatus.SignProcessingError || info.Status == CollectStatus.SignServiceError)
+                    if (info.Status == CollectStatus.Failed || info.Status == CollectStatus.GetSignedDocumentFailed)
                     {
                         progressHelper.RaiseNewStep(ProgressStep.Error);
                         throw new ServerSideSignatureInErrorException();
                     }
 
-                    if (info.Status == CollectStatus.CallbackError)
+                    if (info.Status == CollectStatus.CallbackFailed)
                     {
                         progressHelper.RaiseNewStep(ProgressStep.Error);
                         throw new CallbackFailedException();

@@ -150,14 +150,14 @@ namespace SelbeVia.ViewModels
                 }
             }
 
-            var erroneousDocuments = documentsToSign.Where(doc => doc.Error != DocumentError.NoError).ToList();
+            var erroneousDocuments = documentsToSign.Where(doc => doc.Error != DocumentError.None).ToList();
 
             if (erroneousDocuments.Any())
             {
                 return erroneousDocuments.Aggregate(Strings.LoadFileErrorMessage + "\r\n", (current, errDoc) => current + "\r\n" + errDoc.FilePath + " : " + GetDocumentErrorMessage(errDoc.Error));
             }
 
-            foreach (DocumentToSign documentToSign in documentsToSign.Where(doc => doc.Error == DocumentError.NoError))
+            foreach (DocumentToSign documentToSign in documentsToSign.Where(doc => doc.Error == DocumentError.None))
             {
                 _documentsSigningProvider.AddDocumentToSign(documentToSign);
             }
@@ -171,11 +171,11 @@ namespace SelbeVia.ViewModels
         {
             switch (error)
             {
-                case DocumentError.RequestError:
+                case DocumentError.FileNotFound:
                     return Strings.FileNotFound;
-                case DocumentError.Unauthorized:
+                case DocumentError.UnauthorizedAccess:
                     return Strings.FileUnauthorizedAccess;
-                case DocumentError.TypeNotSupported:
+                case DocumentError.NotSupported:
                     return Strings.FileNotSupported;
                 default:
                     return Strings.FileUnknownError;

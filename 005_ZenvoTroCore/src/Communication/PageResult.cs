@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using ZenvoTro.Core.Communication.DTO;
 
 namespace ZenvoTro.Core.Communication
 {

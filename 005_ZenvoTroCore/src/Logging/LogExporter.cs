@@ -123,7 +123,7 @@ namespace ZenvoTro.Core.Logging
         private async Task DeleteTempFolderAsync()
         {
             ILocalFolder tempFolder = await _fileSystemProvider.GetTempFolderAsync();
-            ILocalFolder companyTempFolder = await tempFolder.GetFolderAsync(_appInfoProvider.CompanyName);
+            ILocalFolder companyTempFolder = await _fileSystemProvider.GetFolderAsync(GetTempFolder(tempFolder));
             await companyTempFolder.DeleteAsync(true);
         }
 
@@ -135,6 +135,7 @@ namespace ZenvoTro.Core.Logging
             {
                 using (Stream stream = await zipFile.OpenWriteAsync())
                 {
+                    stream.SetLength(0);
                     using (var zipArchive = new ZipArchive(stream, ZipArchiveMode.Create, true))
                     {
                         foreach (ILocalFileSystemEntry logEntry in listLog)

@@ -11,6 +11,8 @@ namespace SelbeVia.Core.Business
         XAdES = 1,
 
         [EnumMember(Value = "CAdES")]
-        CAdES = 2
+        CAdES = 2,
+
+        Unused = 3
 	}
 }

@@ -6,6 +6,11 @@ namespace ZenvoTro.Core.Business.Exceptions
     {
         private readonly TimeSpan? _retryAfter;
 
+        public ServiceUnavailableException(TimeSpan? retryAfter = null, Exception inner = null) : base("The service is unavailable", inner)
+        {
+            _retryAfter = retryAfter;
+        }
+
         public TimeSpan? RetryAfter => _retryAfter;
     }
 }
