@@ -9,7 +9,8 @@ using ZenvoTro.Core.Configuration;
 using ZenvoTro.Core.Logging;
 using ZenvoTro.Core.Util;
 using Nito.AsyncEx;
-using Unity.Attributes;
+using Unity;
+using DependencyAttribute = Unity.DependencyAttribute;
 
 namespace ZenvoTro.Business
 {

@@ -9,7 +9,6 @@ using ZenvoTro.Core.Communication;
 using ZenvoTro.Core.Configuration;
 using ZenvoTro.Core.FileSystem;
 using ZenvoTro.Core.Hash;
-using ZenvoTro.Core.Security.Dto;
 using NString;
 
 namespace ZenvoTro.Business
@@ -55,6 +54,7 @@ namespace ZenvoTro.Business
 				var relativeUrl = relativeAvatarUrl.TrimStart('/');
 				using (var fs = await cacheFileData.LocalFile.OpenWriteAsync())
 				{
+					fs.SetLength(0);
 					await _communicationService.DownloadAsync(relativeUrl, fs, r =>
 					{
 						r.Headers.Accept.ParseAdd("image/png");

@@ -187,7 +187,7 @@ namespace ZenvoTro.Business
 		{
 			switch (pathCollisionPolicy)
 			{
-				case PathCollisionPolicy.Rename:
+				case PathCollisionPolicy.Suffix:
 					while (true)
 					{
 						try

@@ -29,7 +29,7 @@ namespace ZenvoTro.Business
                     ? Entries.FirstOrDefault(e => mimeType.MatchesWildcard(e.MimeTypePattern))
                     : null;
             }
-            return entry?.Kind ?? FileKind.Undefined;
+            return entry?.Kind ?? FileKind.File;
         }
 
         public FileKind Folder => FileKind.Folder;
@@ -52,31 +52,31 @@ namespace ZenvoTro.Business
             new FileKindEntry("image/*", FileKind.Image),
             new FileKindEntry("video/*", FileKind.Video),
             new FileKindEntry("audio/*", FileKind.Audio),
-            new FileKindEntry("application/vnd.oasis.opendocument.spreadsheet*", FileKind.CalcDocument),
-            new FileKindEntry("application/vnd.openxmlformats-officedocument.spreadsheetml.*", FileKind.ExcelDocument),
-            new FileKindEntry("application/vnd.ms-excel*", FileKind.ExcelDocument),
-            new FileKindEntry("application/vnd.oasis.opendocument.presentation*", FileKind.ImpressDocument),
+            new FileKindEntry("application/vnd.oasis.opendocument.spreadsheet*", FileKind.Spreadsheet),
+            new FileKindEntry("application/vnd.openxmlformats-officedocument.spreadsheetml.*", FileKind.MSExcel),
+            new FileKindEntry("application/vnd.ms-excel*", FileKind.MSExcel),
+            new FileKindEntry("application/vnd.oasis.opendocument.presentation*", FileKind.Presentation),
             new FileKindEntry("application/vnd.openxmlformats-officedocument.presentationml.*",
-                FileKind.PowerPointDocument),
-            new FileKindEntry("application/vnd.ms-powerpoint*", FileKind.PowerPointDocument),
-            new FileKindEntry("*/rtf", FileKind.WriterDocument),
-            new FileKindEntry("text/plain", FileKind.WriterDocument),
-            new FileKindEntry("application/vnd.oasis.opendocument.text*", FileKind.WriterDocument),
-            new FileKindEntry("application/vnd.openxmlformats-officedocument.wordprocessingml.*", FileKind.WordDocument),
-            new FileKindEntry("application/msword", FileKind.WordDocument),
-            new FileKindEntry("application/vnd.ms-word*", FileKind.WordDocument),
-            new FileKindEntry("text/html", FileKind.Web),
+                FileKind.MSPowerPoint),
+            new FileKindEntry("application/vnd.ms-powerpoint*", FileKind.MSPowerPoint),
+            new FileKindEntry("*/rtf", FileKind.Text),
+            new FileKindEntry("text/plain", FileKind.Text),
+            new FileKindEntry("application/vnd.oasis.opendocument.text*", FileKind.Text),
+            new FileKindEntry("application/vnd.openxmlformats-officedocument.wordprocessingml.*", FileKind.MSWord),
+            new FileKindEntry("application/msword", FileKind.MSWord),
+            new FileKindEntry("application/vnd.ms-word*", FileKind.MSWord),
+            new FileKindEntry("text/html", FileKind.Html),
             new FileKindEntry("application/pdf", FileKind.Pdf),
-            new FileKindEntry("application/x-msdownload", FileKind.Executable),
-            new FileKindEntry("application/octet-stream", FileKind.Executable),
+            new FileKindEntry("application/x-msdownload", FileKind.Binary),
+            new FileKindEntry("application/octet-stream", FileKind.Binary),
             new FileKindEntry("application/zip", FileKind.Archive),
             new FileKindEntry("application/x-zip-compressed", FileKind.Archive),
             new FileKindEntry("application/x-gzip", FileKind.Archive),
             new FileKindEntry("application/x-compress", FileKind.Archive),
             new FileKindEntry("application/x-gtar", FileKind.Archive),
             new FileKindEntry("application/x-tar", FileKind.Archive),
-            new FileKindEntry("application/vnd.ms-outlook", FileKind.Email),
-            new FileKindEntry("message/rfc822", FileKind.Email)
+            new FileKindEntry("application/vnd.ms-outlook", FileKind.Message),
+            new FileKindEntry("message/rfc822", FileKind.Message)
         };
     }
 }

@@ -9,7 +9,7 @@ using ZenvoTro.Core.Logging;
 using ZenvoTro.Core.Util;
 using ZenvoTro.Util.Threading;
 using Nito.AsyncEx;
-using Unity.Attributes;
+using Unity;
 
 namespace ZenvoTro.Business
 {

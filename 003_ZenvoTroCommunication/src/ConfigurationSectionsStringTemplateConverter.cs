@@ -10,7 +10,7 @@ namespace ZenvoTro.Communication
             [ConfigurationSections.Share] = "share",
             [ConfigurationSections.Versioning] = "versioning",
             [ConfigurationSections.ShareMailClient] = "shareMailClient",
-            [ConfigurationSections.DocumentUnderWatermarkProtection] = "hasWatermark",
+            [ConfigurationSections.HasWatermark] = "hasWatermark",
             [ConfigurationSections.Trash] = "trash",
         };
 

@@ -122,7 +122,6 @@ namespace ZenvoTro.Communication
             lock (_waitHandleLock)
             {
                 _networkStatusMonitor.NetworkStatusChanged -= OnNetworkStatusChanged;
-                _networkStatusMonitor.Dispose();
                 _waitHandle.Dispose();
                 _disposed = true;
             }

@@ -121,7 +121,7 @@ namespace ZenvoTro.Communication
                         var profile = settings.Profiles.FirstOrDefault(p => p.Guid == info.ProfileGuid);
                         if (profile != null)
                         {
-                            profile.AuthenticationType = string.IsNullOrEmpty(info.Domain) ? Core.Business.AuthenticationType.Basic : Core.Business.AuthenticationType.NTLM;
+                            profile.AuthenticationType = string.IsNullOrEmpty(info.Domain) ? Core.Business.AuthenticationType.Basic : Core.Business.AuthenticationType.Ntlm;
                             profile.UserName = info.UserName;
                             profile.Password = info.Password;
                             profile.Domain = info.Domain;

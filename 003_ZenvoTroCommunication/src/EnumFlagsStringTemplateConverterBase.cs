@@ -15,7 +15,7 @@ namespace ZenvoTro.Communication
         {
             var propertyNames =
                 ValueNameMap
-                .Where(p => value.In(p.Key))
+                .Where(p => value.HasFlag(p.Key))
                 .Select(x => x.Value);
 
             return string.Join(HumanReadable ? ", " : ",", propertyNames);

@@ -9,7 +9,7 @@ namespace ZenvoTro.Communication
         {
             cfg.ForAllPropertyMaps(x => x.SourceMember.GetCustomAttribute(typeof(FixPostFilesRelativeUrlOnAutoMapAttribute)) != null, (propertyMap, config) =>
             {
-                config.ResolveUsing<object, object, string, string>(new FixPostFilesRelativeUrlConverter(postFilesRelativeUrlFixer), propertyMap.SourceMember.Name);
+                config.MapFrom<object, object, string, string>(new FixPostFilesRelativeUrlConverter(postFilesRelativeUrlFixer), propertyMap.SourceMember.Name);
             });
         }
     }

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Net.Http;
-using ZenvoTro.Util.ExtLinq;
 
 namespace ZenvoTro.Communication
 {

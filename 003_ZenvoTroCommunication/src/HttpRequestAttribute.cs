@@ -8,7 +8,7 @@ namespace ZenvoTro.Communication
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public class HttpRequestAttribute : Attribute
     {
-        public HttpRequestAttribute(string method, string contextName, string path, HandleRequestPropertiesAs handleRequestPropertiesAs)
+        public HttpRequestAttribute(string method, string contextName, string path, HandleRequestPropertiesAs handleRequestPropertiesAs = HandleRequestPropertiesAs.None)
         {
             Method = method;
             ContextName = contextName;

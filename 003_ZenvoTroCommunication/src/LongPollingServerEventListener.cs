@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using ZenvoTro.Core.Communication;
 using ZenvoTro.Core.Logging;
 using ZenvoTro.Core.Util;
-using ZenvoTro.Util.ExtLinq;
 using ZenvoTro.Util.Threading;
 
 namespace ZenvoTro.Communication

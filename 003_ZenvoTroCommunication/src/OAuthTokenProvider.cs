@@ -78,7 +78,7 @@ namespace ZenvoTro.Communication
             _logger.Debug().WithMessage("Starting OAuth authorization flow").Log();
             var baseUri = new Uri(serverUrl.EnsureEndsWith("/"));
             var state = _guidProvider.CreateGuid().ToString();
-            var authorizationUri = new Uri(baseUri, $"/auth/oauth/authorize?workspace={workspace}&client_id={_appInfoProvider.ClientId}&redirect_uri={RedirectUrl}&response_type=code&state={state}&locale={GetLocale()}&hideToolbar=true");
+            var authorizationUri = new Uri(baseUri, $"/auth/oauth/authorize?workspace={Uri.EscapeDataString(workspace)}&client_id={_appInfoProvider.ClientId}&redirect_uri={Uri.EscapeDataString(RedirectUrl)}&response_type=code&state={state}&locale={GetLocale()}&hideToolbar=true");
             
             _logger.Debug().WithMessage("Displaying authorization UI").Log();
             var redirectUri = await uIHandler.WaitForRedirectAsync(authorizationUri, new Uri(RedirectUrl), cancellationToken);

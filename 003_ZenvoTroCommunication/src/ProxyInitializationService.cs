@@ -34,7 +34,7 @@ namespace ZenvoTro.Communication
 
             Uri proxyUri = proxy.GetProxy(baseUri);
 
-            if (!proxyUri.Equals(baseUri))
+            if (proxyUri != null && !proxyUri.Equals(baseUri))
             {
                 SystemProxyCredentials spc = serverSettingsProvider.GetSettings().SystemProxyCredentials?.FirstOrDefault(x => Equals(x.Uri, proxyUri));
 
@@ -136,6 +136,7 @@ namespace ZenvoTro.Communication
                 try
                 {
                     await autoConfigProxyProfileCheck(webProxy);
+                    return webProxy;
                 }
                 catch (Exception ex) when (!ex.IsCancellation())
                 {
@@ -166,11 +167,10 @@ namespace ZenvoTro.Communication
             switch (profile.AuthenticationType)
             {
                 case AuthenticationType.Basic:
-                case AuthenticationType.Ntlm:
                     credentials = new NetworkCredential(profile.UserName, profile.Password);
                     break;
 
-                case AuthenticationType.Digest:
+                case AuthenticationType.Ntlm:
                     credentials = new NetworkCredential(profile.UserName, profile.Password, profile.Domain);
                     break;
             }

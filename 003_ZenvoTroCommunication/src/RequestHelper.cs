@@ -9,6 +9,7 @@ using System.Linq;
 using System.Net.Http.Headers;
 using System.Collections.Specialized;
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace ZenvoTro.Communication
 {
@@ -26,7 +27,7 @@ namespace ZenvoTro.Communication
             Type requestType = request.GetType();
             HttpRequestMetadata metadata = GetOrAddRequestMetadata(requestType);
 
-            string path = StringTemplate.Format(metadata.Path, request, true);
+            string path = FormatEscaped(metadata.Path, request);
             string courtePath = _apiContextResolver.ResolveApiContext(metadata.ContextName) + path;
             string longPath = metadata.HandleRequestPropertiesAs == HandleRequestPropertiesAs.QueryString ? OverrideQueryParams(courtePath, request) : courtePath;
 
@@ -62,6 +63,16 @@ namespace ZenvoTro.Communication
             (request as IHasCustomHeaders)?.AddCustomHeaders(requestMessage);
 
             return requestMessage;
+        }
+
+        private static readonly Regex _placeholderRegex = new Regex(@"\{\{|\}\}|\{[^{}]*\}");
+
+        /// <summary>
+        /// Fills the placeholders of a route template with the URL-escaped values of the request.
+        /// </summary>
+        private static string FormatEscaped(string template, IRequest request)
+        {
+            return _placeholderRegex.Replace(template, m => m.Value == "{{" || m.Value == "}}" ? m.Value.Substring(1) : Uri.EscapeDataString(StringTemplate.Format(m.Value, request, true)));
         }
 
         internal static string OverrideQueryParams(string uri, IRequest request)

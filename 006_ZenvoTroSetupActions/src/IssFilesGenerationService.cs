@@ -84,7 +84,7 @@ namespace ZenvoTro.SetupActions
                         defaultValue = GetDefaultValue(memberInfo);
                         assignment = GetAssignedValue(memberInfo);
                     }
-                    var lineContent = StringTemplate.Format(Templates.ExternalParamTemplate, new { Name = name, DefaultValue = defaultValue, AssignedValue = assignment });
+                    var lineContent = StringTemplate.Format(Templates.Templates.ExternalParamTemplate, new { Name = name, DefaultValue = defaultValue, AssignedValue = assignment });
                     customArgumentsStringBuilder.AppendLine(lineContent);
                 }
             }
@@ -93,11 +93,11 @@ namespace ZenvoTro.SetupActions
 
             foreach (var actionName in actionNames)
             {
-                var lineContent = StringTemplate.Format(Templates.ExternalActionTemplate, new { Name = actionName });
+                var lineContent = StringTemplate.Format(Templates.Templates.ExternalActionTemplate, new { Name = actionName });
                 actionContentStringBuilder.AppendLine(lineContent);
             }
 
-            return StringTemplate.Format(Templates.ExternalTemplate, new
+            return StringTemplate.Format(Templates.Templates.ExternalTemplate, new
             {
                 Arguments = customArgumentsStringBuilder.ToString(),
                 Actions = actionContentStringBuilder.ToString(),
@@ -134,7 +134,7 @@ namespace ZenvoTro.SetupActions
             }
 
             var setupInfoContent = setupInfoContentStringBuilder.ToString();
-            return StringTemplate.Format(Templates.SetupInfoTemplate, new { Parameters = setupInfoContent });
+            return StringTemplate.Format(Templates.Templates.SetupInfoTemplate, new { Parameters = setupInfoContent });
         }
     }
 }

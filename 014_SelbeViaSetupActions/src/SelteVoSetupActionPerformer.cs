@@ -33,8 +33,7 @@ namespace SelbeVia.SetupActions
                         break;
                     case SelteVoSetupAction.GenerateIssFiles:
                         string[] setupActionNames = Enum.GetNames(typeof(SelteVoSetupAction));
-                        IssFilesGenerationService.GenerateIssFiles(typeof(SelteVoSetupInfo), setupActionNames, logger);
-                        break;
+                        return IssFilesGenerationService.GenerateIssFiles(typeof(SelteVoSetupInfo), setupActionNames, logger);
                     default:
                         throw new NotSupportedException("this action is not supported");
                 }

@@ -25,7 +25,7 @@ namespace ZenvoTro.Business.SettingsMigration
             _fileSystem = fileSystemProvider;
             _appInfoProvider = appInfoProvider;
             _postfilesCommunicationService = postfilesCommunicationService;
-            _logger = loggerFactory.CreateLogger<DownloadService>();
+            _logger = loggerFactory.CreateLogger<MigrationToAsgardIdentifier>();
         }
 
         public async Task<bool> ExecuteAsync(string asgardUserId, CancellationToken cancellationToken)
@@ -54,6 +54,7 @@ namespace ZenvoTro.Business.SettingsMigration
                             using (var output = new StreamWriter(await settingsFile.OpenWriteAsync()))
                             using (JsonWriter writer = new JsonTextWriter(output))
                             {
+                                output.BaseStream.SetLength(0);
                                 writer.Formatting = Formatting.Indented;
                                 await settings.WriteToAsync(writer, cancellationToken);
                                 _logger.Info().WithMessage($"Settings migration from PostFiles identifier {postfilesId} to Asgard identifier {asgardUserId} is complete").Log();

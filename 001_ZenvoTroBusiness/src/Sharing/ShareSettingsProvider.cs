@@ -12,8 +12,8 @@ using ZenvoTro.Core.Business.Sharing;
 using ZenvoTro.Util.Collections;
 using ZenvoTro.Util.IO;
 using NString;
-using Unity.Attributes;
-using ZenvoTro.Localization.Strings;
+using Unity;
+using ZenvoTro.Localization;
 
 namespace ZenvoTro.Business.Sharing
 {
@@ -36,7 +36,7 @@ namespace ZenvoTro.Business.Sharing
 
         public bool GetReplaceNotify()
         {
-            return GetSharingSettings().Mode == ShareReplaceMode.Notify;
+            return GetSharingSettings().Mode == ShareReplaceMode.None;
         }
 
         public ShareReplaceMode GetReplaceMode()

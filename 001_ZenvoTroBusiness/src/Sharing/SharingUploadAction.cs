@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using ZenvoTro.Core.Business;
 using ZenvoTro.Core.Business.Exceptions;
 using ZenvoTro.Core.Communication;
-using Unity.Attributes;
+using Unity;
 using ZenvoTro.Core.Logging;
 using ZenvoTro.Core.FileSystem;
 
@@ -59,7 +59,7 @@ namespace ZenvoTro.Business.Sharing
             }
 
             var resumeInfo = await ResumeManager.GetUploadInfoWithoutVerifyingHashAsync(GetResumeKey(), CancellationToken.None);
-            return await ((ILocalFile)ItemToShare.Item).GetSizeAsync() - Math.Max(resumeInfo.CanResume == CanResume.Resumable ? resumeInfo.Offset : 0, 0);
+            return await ((ILocalFile)ItemToShare.Item).GetSizeAsync() - Math.Max(resumeInfo.CanResume == CanResume.Yes ? resumeInfo.Offset : 0, 0);
         }
 
         public string RemoteSharingFolderId { get; }

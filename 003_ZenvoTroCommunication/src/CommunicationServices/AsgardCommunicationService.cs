@@ -52,7 +52,7 @@ namespace ZenvoTro.Communication.CommunicationServices
 
         private static readonly Dictionary<LokiCustomizedResource, string> _customResourcesUrls = new Dictionary<LokiCustomizedResource, string>
         {
-            [LokiCustomizedResource.Logo] = "/themes/{Workspace}/logo-flex.png",
+            [LokiCustomizedResource.LogoFlex] = "/themes/{Workspace}/logo-flex.png",
         };
 
         public async Task<DetailedUser> GetCurrentUserAsync(CancellationToken cancellationToken)
@@ -64,7 +64,7 @@ namespace ZenvoTro.Communication.CommunicationServices
         public async Task<IReadOnlyList<BasicUser>> SearchUsersAsync(string searchValue, CancellationToken cancellationToken)
         {
             CollectionDTO<BasicUserDTO> dto = await _communicationService.GetPagedCollectionAsync(new SearchUsersRequest { SearchValue = searchValue }, ParseError,
-                                                                                                                      contentObjectName: "content",
+                                                                                                                      collectionName: "content",
                                                                                                                       cancellationToken: cancellationToken);
             return _mapper.MapAll<BasicUserDTO>(dto).To<BasicUser>();
         }
@@ -91,7 +91,7 @@ namespace ZenvoTro.Communication.CommunicationServices
         public async Task<IReadOnlyList<BasicUser>> GetUsersFromGroupAsync(string groupId, CancellationToken cancellationToken = default)
         {
             CollectionDTO<BasicUserDTO> dto = await _communicationService.GetPagedCollectionAsync(new GetGroupUsersRequest { GroupId = groupId }, ParseError,
-                                                                                                                      contentObjectName: "content",
+                                                                                                                      collectionName: "content",
                                                                                                                       cancellationToken: cancellationToken);
             return _mapper.MapAll<BasicUserDTO>(dto).To<BasicUser>();
         }
@@ -99,7 +99,7 @@ namespace ZenvoTro.Communication.CommunicationServices
         public async Task<IReadOnlyList<UserGroup>> GetUserGroupsAsync(CancellationToken cancellationToken = default)
         {
             CollectionDTO<UserGroupDTO> dto = await _communicationService.GetPagedCollectionAsync(new GetUserGroupsRequest(), ParseError,
-                                                                                                                      contentObjectName: "content",
+                                                                                                                      collectionName: "content",
                                                                                                                       cancellationToken: cancellationToken);
             return _mapper.MapAll<UserGroupDTO>(dto).To<UserGroup>();
         }
@@ -116,7 +116,7 @@ namespace ZenvoTro.Communication.CommunicationServices
             
             using var response = await _communicationService.GetDownloadResponseMessageAsync(() => _communicationService.CreateHttpRequest(HttpMethod.Get, resourceUrl), ParseError, cancellationToken: cancellationToken);
 
-            if (response.Status == DownloadStatus.SuccessOrContinue)
+            if (response.Status == DownloadResponseStatus.ReadyToDownload)
             {
                 await _communicationService.DownloadAsync(response.HttpResponseMessage, outputStream, cancellationToken: cancellationToken);
             }

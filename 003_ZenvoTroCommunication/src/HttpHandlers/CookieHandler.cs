@@ -164,7 +164,7 @@ namespace ZenvoTro.Communication.HttpHandlers
 					case "max-age":
 						if (value.IsNullOrEmpty() || !int.TryParse(value, out var deltaSecondsValue))
 							continue;
-						cookie.Expires = deltaSecondsValue <= 0 ? DateTime.MinValue : DateTime.UtcNow.AddSeconds(deltaSecondsValue);
+						cookie.Expires = deltaSecondsValue <= 0 ? DateTime.UnixEpoch : DateTime.UtcNow.AddSeconds(deltaSecondsValue);
 						hasExpiresAttribute = true;
 						break;
 					// Unrecognized attribute; ignore it

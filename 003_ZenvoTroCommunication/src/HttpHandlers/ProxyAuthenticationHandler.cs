@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using ZenvoTro.Core.Communication;
 using ZenvoTro.Core.Logging;
@@ -32,9 +33,43 @@ namespace ZenvoTro.Communication.HttpHandlers
 			}
 		}
 
+		protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+		{
+			try
+			{
+				var response = await base.SendAsync(request, cancellationToken);
+				if (response.StatusCode != HttpStatusCode.ProxyAuthenticationRequired)
+					return response;
+
+				var info = await HandleProxyAuthenticationRequiredAsync(request.RequestUri);
+				if (info == null)
+					return response;
+
+				response.Dispose();
+				return await SendAgainAsync(request, info, cancellationToken);
+			}
+			catch (HttpRequestException ex) when (IsProxyAuthenticationRequired(ex))
+			{
+				var info = await HandleProxyAuthenticationRequiredAsync(request.RequestUri);
+				if (info == null)
+					throw;
+
+				return await SendAgainAsync(request, info, cancellationToken);
+			}
+		}
+
+		private async Task<HttpResponseMessage> SendAgainAsync(HttpRequestMessage request, CoreProxyAuthenticator.ProxyInfo info, CancellationToken cancellationToken)
+		{
+			var response = await base.SendAsync(request, cancellationToken);
+			if (info.Update && response.StatusCode != HttpStatusCode.ProxyAuthenticationRequired)
+				await _coreProxyAuthenticator.PersistProxyCredentialsAsync(info);
+
+			return response;
+		}
+
 		private static bool IsProxyAuthenticationRequired(HttpRequestException ex)
 		{
-			return (ex.InnerException as WebException)?.Response is HttpWebResponse response && response.StatusCode == HttpStatusCode.ProxyAuthenticationRequired;
+			return ex.StatusCode == HttpStatusCode.ProxyAuthenticationRequired || (ex.InnerException as WebException)?.Response is HttpWebResponse response && response.StatusCode == HttpStatusCode.ProxyAuthenticationRequired;
 		}
 
 		private async Task<CoreProxyAuthenticator.ProxyInfo> HandleProxyAuthenticationRequiredAsync(Uri requestUri)

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading;
@@ -26,6 +27,11 @@ namespace ZenvoTro.Communication.HttpHandlers
 
 		private bool? _isConnected = null;
 
+		/// <summary>
+		/// How many times a request is sent again after a network error or a 503/429 answer with Retry-After.
+		/// </summary>
+		public const int MaxRetryCount = 3;
+
 		public RetryHandler(IConnectionAwaiterFactory connectionAwaiterFactory, ISleeper sleeper, ITimeService timeService, ILoggerFactory loggerFactory)
 		{
 			_connectionAwaiterFactory = connectionAwaiterFactory;
@@ -42,6 +48,50 @@ namespace ZenvoTro.Communication.HttpHandlers
 					throw new InvalidOperationException("Already initialized.");
 
 				this._serverConnectivityDetectionService = serverConnectivityDetectionService;
+			}
+		}
+
+		protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+		{
+			bool trackConnectionState = request.GetPropertyOrDefault(TrackConnectionStatePropertyKey, true);
+			IConnectionAwaiter connectionAwaiter = null;
+			try
+			{
+				for (int retry = 0; ; retry++)
+				{
+					HttpResponseMessage response;
+					try
+					{
+						response = await base.SendAsync(request, cancellationToken);
+					}
+					catch (Exception ex) when (ex.IsNetworkRelatedError() && !cancellationToken.IsCancellationRequested)
+					{
+						if (trackConnectionState)
+							SetConnectionLost(ex);
+						if (retry >= MaxRetryCount)
+							throw;
+
+						connectionAwaiter = connectionAwaiter ?? _connectionAwaiterFactory.GetConnectionAwaiter(_serverConnectivityDetectionService);
+						await WaitForConnectionAsync(connectionAwaiter, trackConnectionState, cancellationToken);
+						continue;
+					}
+
+					if (trackConnectionState)
+						SetConnectionPresent();
+
+					bool mayRetryAfter = retry < MaxRetryCount && (response.StatusCode == HttpStatusCode.ServiceUnavailable || response.StatusCode == HttpStatusCode.TooManyRequests);
+					TimeSpan? retryAfterDelay = mayRetryAfter ? GetRetryAfterDelay(response) : null;
+					if (retryAfterDelay == null)
+						return response;
+
+					_logger.Info().WithMessage($"The server answered {(int)response.StatusCode}; sending the request again in {retryAfterDelay.Value}").Log();
+					response.Dispose();
+					await _sleeper.SleepAsync(retryAfterDelay.Value, cancellationToken);
+				}
+			}
+			finally
+			{
+				connectionAwaiter?.Dispose();
 			}
 		}
 

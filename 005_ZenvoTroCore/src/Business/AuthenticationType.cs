@@ -7,6 +7,8 @@ namespace ZenvoTro.Core.Business
         Saml,
         Kerberos,
         Ntlm,
-        Anonymous
+        Anonymous,
+        Unknown,
+        Deduced
     }
 }

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenvoTro
+{
+    public static class ObjectExtensions
+    {
+        /// <summary>
+        /// Tells whether the value equals one of <paramref name="values"/>.
+        /// </summary>
+        public static bool In<T>(this T value, params T[] values)
+        {
+            return values.Contains(value, EqualityComparer<T>.Default);
+        }
+    }
+}
