@@ -14,7 +14,7 @@ namespace ZenvoTro.CommonUI.Services
 {
     public class LocalFilePicker : IFilePicker<ILocalFileSystemEntry>
     {
-        [Unity.Attributes.Dependency]
+        [Unity.Dependency]
         public IFileSystemProvider FileSystemProvider { get; set; }
 
         private static string AllFilesFilter => $"{Strings.AllFilesFilterDescription}|*.*";

@@ -28,13 +28,11 @@ namespace ZenvoTro.Windows.Business
 
         private static IProcess RunImplementation(string fileName, string arguments = null, bool useShellExecute = true, string verb = null)
         {
-            using (var process = new Process())
-            {
-                ProcessStartInfo processStartInfo = CreateProcessStartInfo(fileName, arguments, useShellExecute);
-                processStartInfo.Verb = verb;
-                process.StartInfo = processStartInfo;
-                return new ProcessWrapper(process.Start() ? process : null);
-            }
+            var process = new Process();
+            ProcessStartInfo processStartInfo = CreateProcessStartInfo(fileName, arguments, useShellExecute);
+            processStartInfo.Verb = verb;
+            process.StartInfo = processStartInfo;
+            return new ProcessWrapper(process.Start() ? process : null);
         }
 
         private static ProcessStartInfo CreateProcessStartInfo(string fileName, string arguments, bool useShellExecute)

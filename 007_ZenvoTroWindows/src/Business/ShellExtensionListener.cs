@@ -8,6 +8,7 @@ using ZenvoTro.Core;
 using ZenvoTro.Core.Configuration;
 using ZenvoTro.Core.Logging;
 using ZenvoTro.Windows.Win32;
+using ITimer = ZenvoTro.Core.ITimer;
 
 namespace ZenvoTro.Windows.Business
 {
@@ -22,6 +23,8 @@ namespace ZenvoTro.Windows.Business
 		private Thread _worker;
 
 		private uint _messageId;
+
+		private volatile bool _stopping;
 
 		private readonly AutoResetEvent _startedEvent;
 
@@ -39,6 +42,7 @@ namespace ZenvoTro.Windows.Business
 		public override void Start()
 		{
 			base.Start();
+			_stopping = false;
 			_worker = new Thread(ListeningLoop) { Name = "Shell Extension Listener", IsBackground = true };
 			_worker.Start();
 
@@ -95,10 +99,11 @@ namespace ZenvoTro.Windows.Business
 			{
 				try
 				{
-					_pipeServer.Dispose();
+					_stopping = true;
+					_pipeServer?.Dispose();
 					if (!_worker.Join(1000))
 					{
-						_worker.Abort();
+						_logger.Warning().WithMessage("The listener thread did not stop in time").Log();
 					}
 				}
 				finally
@@ -115,7 +120,7 @@ namespace ZenvoTro.Windows.Business
 			var pipeSecurity = new PipeSecurity();
 			var sid = new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null);
 			pipeSecurity.AddAccessRule(new PipeAccessRule(sid, PipeAccessRights.ReadData | PipeAccessRights.WriteData | PipeAccessRights.ReadAttributes | PipeAccessRights.WriteAttributes | PipeAccessRights.ReadExtendedAttributes | PipeAccessRights.WriteExtendedAttributes | PipeAccessRights.CreateNewInstance | PipeAccessRights.ReadPermissions, AccessControlType.Allow));
-			return new NamedPipeServerStream(_pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Message, PipeOptions.None, BufferSize, BufferSize, pipeSecurity);
+			return NamedPipeServerStreamAcl.Create(_pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Message, PipeOptions.None, BufferSize, BufferSize, pipeSecurity);
 		}
 
 		private void ListeningLoop()
@@ -123,7 +128,7 @@ namespace ZenvoTro.Windows.Business
 			bool signalized = false;
 			try
 			{
-				while (true)
+				while (!_stopping)
 				{
 					_pipeServer = _pipeServer ?? CreateNamedPipe();
 					if (!signalized)

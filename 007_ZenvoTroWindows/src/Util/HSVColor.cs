@@ -47,7 +47,7 @@ namespace ZenvoTro.Windows.Util
 			if (v == 0)
 				s = 0;
 			else
-				s = 1 - (c / v);
+				s = c / v;
 
 			return new HSVColor(h, s, v);
 		}

@@ -274,18 +274,18 @@ namespace ZenvoTro.Windows.Win32
             StockIconIdentifier identifier;
             switch (type)
             {
-                case IconType.Unknown:
+                case IconType.None:
                     return null;
-                case IconType.Computer:
+                case IconType.Error:
                     identifier = StockIconIdentifier.Error;
                     break;
-                case IconType.Network:
+                case IconType.Question:
                     identifier = StockIconIdentifier.Help;
                     break;
-                case IconType.HardDrive:
+                case IconType.Warning:
                     identifier = StockIconIdentifier.Warning;
                     break;
-                case IconType.LocalLocation:
+                case IconType.Information:
                     identifier = StockIconIdentifier.Info;
                     break;
                 default:
@@ -358,7 +358,10 @@ namespace ZenvoTro.Windows.Win32
             bool result = NativeMethods.WinHttpGetProxyForUrl(session, sUrl, ref autoProxyOptions, ref info);
 
             NativeMethods.WinHttpCloseHandle(session);
-            return result ? info.lpszProxy : null;
+            var proxy = result ? Marshal.PtrToStringUni(info.lpszProxy) : null;
+            NativeMethods.GlobalFree(info.lpszProxy);
+            NativeMethods.GlobalFree(info.lpszProxyBypass);
+            return proxy;
         }
 
         public string GetFileTypeDescription(string fileNameOrExtension)

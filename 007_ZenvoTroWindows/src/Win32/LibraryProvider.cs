@@ -5,7 +5,7 @@ using ZenvoTro.Core;
 using ZenvoTro.Core.FileSystem;
 using ZenvoTro.Util.IO;
 using Microsoft.WindowsAPICodePack.Shell;
-using Unity.Attributes;
+using Unity;
 
 namespace ZenvoTro.Windows.Win32
 {
@@ -22,11 +22,11 @@ namespace ZenvoTro.Windows.Win32
             {
                 return ShellLibrary.LibrariesKnownFolder is { } known
                     ? this.FileSystem.GetFolderAsync(known.Path)
-                    : null;
+                    : Task.FromResult<ILocalFolder>(null);
             }
             catch
             {
-                return null;
+                return Task.FromResult<ILocalFolder>(null);
             }
         }
 
