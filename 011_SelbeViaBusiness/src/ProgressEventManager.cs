@@ -52,20 +52,20 @@ namespace SelbeVia.Business
         {
             switch (ProgressStep)
             {
-                case ProgressStep.SignProcess:
-                    _progress = 10 + (70 / _totalDocumentCount * _signedDocumentCount);
+                case ProgressStep.Signing:
+                    _progress = 10 + (70 * _signedDocumentCount / _totalDocumentCount);
                     break;
-                case ProgressStep.Initialize:
+                case ProgressStep.Init:
                     StartProcessing();
                     break;
-                case ProgressStep.Canceled:
+                case ProgressStep.Cancel:
                     _progress = 0;
                     break;
-                case ProgressStep.ErrorOccurred:
+                case ProgressStep.CompletedWithError:
                     _signedDocumentCount = 0;
                     _progress = 0;
                     break;
-                case ProgressStep.Uploading:
+                case ProgressStep.Processing:
                     _progress = 90;
                     break;
                 case ProgressStep.Completed:
@@ -119,35 +119,35 @@ namespace SelbeVia.Business
             string result;
             switch (step)
             {
-                case ProgressStep.Initialize:
+                case ProgressStep.Init:
                     result = Strings.SignInitialize;
                     break;
                 case ProgressStep.AccessToken:
                     result = Strings.SignatureAccessToken;
                     break;
-                case ProgressStep.SignProcess:
+                case ProgressStep.Signing:
                     result = string.Format(Strings.SignInProgress, _signedDocumentCount + 1, _totalDocumentCount);
                     break;
-                case ProgressStep.Download:
+                case ProgressStep.Downloading:
                     result = string.Format(Strings.SignDownloading, _downloadedDocumentCount + 1, _totalDocumentCount);
                     break;
-                case ProgressStep.Canceled:
+                case ProgressStep.Cancel:
                     result = Strings.SignCanceled;
                     break;
-                case ProgressStep.ErrorOccurred:
+                case ProgressStep.CompletedWithError:
                     result = Strings.SignCompletedWithError;
                     break;
                 case ProgressStep.Completed:
                     result = Strings.SignCompleted;
                     break;
-                case ProgressStep.Uploading:
+                case ProgressStep.Processing:
                     result = Strings.SignProcessing;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(step));
             }
 
-            if (ProgressStep == ProgressStep.Canceled)
+            if (ProgressStep == ProgressStep.Cancel)
                 return Strings.SignCanceled;
 
             return result;

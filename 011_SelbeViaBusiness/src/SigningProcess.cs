@@ -17,6 +17,7 @@ using SelbeVia.Core.Business;
 using SelbeVia.Core.Exceptions;
 using SelbeVia.Core.Settings;
 using SelbeVia.Localization;
+using ITimer = ZenvoTro.Core.ITimer;
 
 namespace SelbeVia.Business
 {
@@ -75,9 +76,9 @@ namespace SelbeVia.Business
             {
                 try
                 {
-                    _progressEventHelper.RaiseNewStep(ProgressStep.CreateCollect);
+                    _progressEventHelper.RaiseNewStep(ProgressStep.Init);
                     await DoProcessingAsync(_progressEventHelper, cancellationToken, folderId, userCertificateThumbprint, userCertificatePublicKey, documentsToSign);
-                    _progressEventHelper.RaiseNewStep(ProgressStep.Success);
+                    _progressEventHelper.RaiseNewStep(ProgressStep.Completed);
                 }
                 catch (OperationCanceledException)
                 {
@@ -91,7 +92,7 @@ namespace SelbeVia.Business
                     {
                         _logger.Error(nameof(SignAsync)).WithException(ex).WithMessage("Signature cancelled failed").Log();
                     }
-                    _progressEventHelper.RaiseNewStep(ProgressStep.Cancelled);
+                    _progressEventHelper.RaiseNewStep(ProgressStep.Cancel);
                 }
                 catch (Exception ex)
                 {
@@ -100,7 +101,7 @@ namespace SelbeVia.Business
                     {
                         _logger.Warning(nameof(SignAsync)).WithMessage($"HResult: {exception.HResult}").Log();
                     }
-                    _progressEventHelper.RaiseNewStep(ProgressStep.Error);
+                    _progressEventHelper.RaiseNewStep(ProgressStep.CompletedWithError);
                     _logger.Error(nameof(SignAsync)).WithException(ex).WithMessage("Signature failed").Log();
                 }
             }
@@ -186,7 +187,7 @@ namespace SelbeVia.Business
                 _logger.Info($"Create collect Ok - Collect Id: {collect.Id}").Log();
 
                 ct.ThrowIfCancellationRequested();
-                progressHelper.RaiseNewStep(ProgressStep.SignDigests);
+                progressHelper.RaiseNewStep(ProgressStep.Signing);
 
                 // 3. Sign Digest
                 var digestsSigned = new List<DigestToSign>();
@@ -200,14 +201,14 @@ namespace SelbeVia.Business
 
                 // 4. Post Sign Data
                 await _signingCommunicationService.SignCollectAsync(appCode, userCertificatePublicKey, digestsSigned, collect.Id, ct);
-                progressHelper.RaiseNewStep(ProgressStep.GetSignDocuments);
+                progressHelper.RaiseNewStep(ProgressStep.Processing);
                 ct.ThrowIfCancellationRequested();
                 // 5. Download
                 try
                 {
                     if (documentsToSign.Where(d => !d.SignedDocumentLocalDirectory.IsNullOrEmpty()).Any())
                     {
-                        progressHelper.RaiseNewStep(ProgressStep.DownloadProgress);
+                        progressHelper.RaiseNewStep(ProgressStep.Downloading);
                         var collectData = await _signingCommunicationService.GetCollectAsync(appCode, userCertificatePublicKey, collect.Id, ct);
                         foreach (var document in documentsToSign.Where(d => !d.SignedDocumentLocalDirectory.IsNullOrEmpty()))
                         {
@@ -230,9 +231,10 @@ namespace SelbeVia.Business
 
                 CollectStatusInfo info;
 
+                var pollWatch = System.Diagnostics.Stopwatch.StartNew();
                 while (true)
                 {
-                    _timer.Start();
+                    await Task.Delay(_timer.Delay, ct);
                     if ((info = await _signingCommunicationService.GetCollectStatusAsync(appCode, userCertificatePublicKey, _collect.Id, ct)).Status == CollectStatus.Complete)
                     {
                         break;
@@ -240,20 +242,20 @@ namespace SelbeVia.Business
 
                     if (info.Status == CollectStatus.Failed || info.Status == CollectStatus.GetSignedDocumentFailed)
                     {
-                        progressHelper.RaiseNewStep(ProgressStep.Error);
+                        progressHelper.RaiseNewStep(ProgressStep.CompletedWithError);
                         throw new ServerSideSignatureInErrorException();
                     }
 
                     if (info.Status == CollectStatus.CallbackFailed)
                     {
-                        progressHelper.RaiseNewStep(ProgressStep.Error);
+                        progressHelper.RaiseNewStep(ProgressStep.CompletedWithError);
                         throw new CallbackFailedException();
                     }
 
-                    if (_timer.Delay.TotalSeconds > _timerTimeout)
+                    if (pollWatch.Elapsed.TotalSeconds > _timerTimeout)
                     {
                         _logger.Error(nameof(DoProcessingAsync)).WithMessage("Error Server signature success confirmation on timeout").Log();
-                        progressHelper.RaiseNewStep(ProgressStep.Error);
+                        progressHelper.RaiseNewStep(ProgressStep.CompletedWithError);
                         throw new ServerTimeOutException();
                     }
                 }
@@ -278,7 +280,7 @@ namespace SelbeVia.Business
             {
                 _logger.Info($"Sign the digest: {digestsSigned.Count + 1}").Log();
                 var signedDigest = await _certificatesService.SignDigestAsync(signRequest.DigestToSign, userCertificateThumbprint, ct);
-                progressHelper.RaiseNewStep(ProgressStep.FinishedDigest);
+                progressHelper.RaiseNewStep(ProgressStep.Signing);
 
                 var docDigestSigned = new DigestToSign
                 {

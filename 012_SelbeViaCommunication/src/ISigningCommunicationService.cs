@@ -18,9 +18,9 @@ namespace SelbeVia.Communication
 
         Task<CollectData> GetCollectAsync(string applicationCode, string userCertificatePublicKey, string collectId, CancellationToken cancellationToken);
 
-        Task<bool> CancelCollectAsync(string applicationCode, string userCertificatePublicKey, string collectId, CancellationToken cancellationToken);
+        Task<bool> CancelCollectAsync(string applicationCode, string userCertificatePublicKey, string collectId, CancellationToken cancellationToken = default);
 
-        Task<IList<DocumentToSign>> GetDocumentsToSignAsync(string applicationCode, string folderId, CancellationToken cancellationToken);
+        Task<IList<DocumentToSign>> GetDocumentsToSignAsync(string applicationCode, string folderId, CancellationToken cancellationToken = default);
 
         Task<SignUpdateInfo> CheckForUpdatesAsync(string applicationCode, string version, CancellationToken cancellationToken = default);
 

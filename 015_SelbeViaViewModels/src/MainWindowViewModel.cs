@@ -138,6 +138,7 @@ namespace SelbeVia.ViewModels
                 return false;
             }
 
+            _proxyAuthenticator.NewProxyCredentialsNeeded -= _proxyAuthenticator_NewProxyCredentialsNeeded;
             _proxyAuthenticator.NewProxyCredentialsNeeded += _proxyAuthenticator_NewProxyCredentialsNeeded;
 
             SignSettings signSettings = _settingsProvider.GetSettings<SignSettings>();
@@ -180,7 +181,14 @@ namespace SelbeVia.ViewModels
         private async Task CheckUpdateAsync()
         {
             _updateManager.UpdateAvailable += UpdateManager_UpdateAvailable;
-            await _updateManager.CheckUpdateAsync();
+            try
+            {
+                await _updateManager.CheckUpdateAsync();
+            }
+            finally
+            {
+                _updateManager.UpdateAvailable -= UpdateManager_UpdateAvailable;
+            }
         }
 
         private async void UpdateManager_UpdateAvailable(object sender, UpdateAvailableEventArgs e)
@@ -422,7 +430,6 @@ namespace SelbeVia.ViewModels
             get
             {
                 return !Pages[0].IsCurrentPage
-                    && !Pages[Pages.Count - 1].IsCurrentPage
                     && CurrentPage != null
                     && CurrentPage.CanCancel;
             }

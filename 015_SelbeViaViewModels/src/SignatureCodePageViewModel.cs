@@ -11,7 +11,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Unity;
-using Unity.Attributes;
 
 namespace SelbeVia.ViewModels
 {

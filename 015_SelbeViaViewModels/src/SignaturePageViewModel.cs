@@ -77,8 +77,8 @@ namespace SelbeVia.ViewModels
                 SignProgressStep = _signatureProgressProvider.ProgressStep;
 
                 if (_signatureProgressProvider.ProgressStep == ProgressStep.Completed
-                    || _signatureProgressProvider.ProgressStep == ProgressStep.Error_Generic
-                    || _signatureProgressProvider.ProgressStep == ProgressStep.Error_Unknown)
+                    || _signatureProgressProvider.ProgressStep == ProgressStep.CompletedWithError
+                    || _signatureProgressProvider.ProgressStep == ProgressStep.CompletedWithError)
                 {
                     SetJobProgress(false);
                 }
@@ -116,7 +116,7 @@ namespace SelbeVia.ViewModels
 
         public bool IsSignatureCompleted => SignProgressStep == ProgressStep.Completed;
 
-        public bool IsSignatureInError => SignProgressStep == ProgressStep.Error_Generic || SignProgressStep == ProgressStep.Error_Unknown;
+        public bool IsSignatureInError => SignProgressStep == ProgressStep.CompletedWithError || SignProgressStep == ProgressStep.CompletedWithError;
 
         public bool IsSignatureInProgress => !IsSignatureInError && !IsSignatureCompleted;
 

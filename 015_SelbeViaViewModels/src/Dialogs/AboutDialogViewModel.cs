@@ -261,7 +261,12 @@ namespace SelbeVia.ViewModels.Dialogs
                           .WithMessage("Error in the check of updates")
                           .Log();
                     _dialogService.ShowMessage(Localization.Strings.CheckUpdate_Error, Localization.Strings.UpdateTitle,
-                                               MessageDialogType.Info);
+                                               MessageDialogType.Information);
+                }
+                finally
+                {
+                    _updateManager.UpdateAvailable -= _updateManager_UpdateAvailable;
+                    _updateManager.NoUpdateAvailable -= _updateManager_NoUpdateAvailable;
                 }
             }
         }
@@ -270,7 +275,7 @@ namespace SelbeVia.ViewModels.Dialogs
         {
             _dialogService.ShowMessage(Localization.Strings.CheckUpdate_NoUpdate,
                                        Localization.Strings.UpdateTitle,
-                                       MessageDialogType.Info);
+                                       MessageDialogType.Information);
         }
 
         private async void _updateManager_UpdateAvailable(object sender, UpdateAvailableEventArgs e)
@@ -279,7 +284,7 @@ namespace SelbeVia.ViewModels.Dialogs
             {
                 _dialogService.ShowMessage(Localization.Strings.CheckUpdate_Maj,
                                            Localization.Strings.UpdateTitle,
-                                           MessageDialogType.Info);
+                                           MessageDialogType.Information);
 
                 using (_cursorService.ShowWaitCursor())
                 {

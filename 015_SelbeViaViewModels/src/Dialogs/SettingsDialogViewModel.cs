@@ -123,7 +123,7 @@ namespace SelbeVia.ViewModels.Dialogs
                         UserName = ProxyUsername,
                         Password = ProxyPassword,
                         Guid = proxyProfileId,
-                        AuthenticationType = AuthenticationType.WindowsDomain,
+                        AuthenticationType = AuthenticationType.Ntlm,
                         IsServerProxy = true
                     };
 
