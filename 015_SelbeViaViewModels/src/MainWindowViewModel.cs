@@ -194,7 +194,14 @@ namespace SelbeVia.ViewModels
         private async void UpdateManager_UpdateAvailable(object sender, UpdateAvailableEventArgs e)
         {
             _dialogService.ShowMessage(Strings.CheckUpdate_Maj, Strings.UpdateTitle, image: MessageDialogType.Information);
-            await _updateManager.DownloadAndInstallUpdateAsync(e.UpdateInfo);
+            try
+            {
+                await _updateManager.DownloadAndInstallUpdateAsync(e.UpdateInfo);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(nameof(UpdateManager_UpdateAvailable)).WithException(ex).WithMessage("Error when installing the update").Log();
+            }
         }
 
         public event EventHandler RequestClose;
