@@ -259,9 +259,11 @@ namespace ZenvoTro.Communication.CommunicationServices
         }
 
         /// <inheritdoc />
-        public Task CheckServerConnectivityAsync(CancellationToken cancellationToken = default)
+        public async Task CheckServerConnectivityAsync(CancellationToken cancellationToken = default)
         {
-            return CheckProxyAsync(Proxy, cancellationToken);
+            // Builds the client first, so that the check goes through the proxy of the current settings
+            await GetClientAsync().ConfigureAwait(false);
+            await CheckProxyAsync(Proxy, cancellationToken).ConfigureAwait(false);
         }
 
         /// <inheritdoc />

@@ -30,7 +30,7 @@ namespace SelbeVia.Tests.SelbeViaBusiness
 
             Assert.Equal("demo-folder", container.Resolve<IDocumentsSigningProvider>().FolderId);
             var saved = (await _fixture.CreateContainerAsync()).Resolve<ISettingsProvider>();
-            await saved.LoadAsync();
+            await saved.LoadAsync(); // reads the settings file again
             Assert.Equal("LOCKED-APP", saved.GetSettings<SignSettings>().ApplicationCode);
         }
 

@@ -27,7 +27,7 @@ namespace SelbeVia.Tests.ViewModels
         }
 
         [Fact]
-        public async Task SettingsSaveTheProxyAndRestoreItWhenTheServerCannotBeReached()
+        public async Task SettingsSaveTheProxyAndRestoreItWhenTheProxyFails()
         {
             var main = await StartAsync();
             var serverPort = new Uri(Fixture.ServerUrl).Port;
@@ -49,7 +49,6 @@ namespace SelbeVia.Tests.ViewModels
             main.SettingsCommand.Execute(null);
             Assert.Equal(("127.0.0.1", serverPort, "ada", "secret"), (dialog.ProxyAddress, dialog.ProxyPort, dialog.ProxyUsername, dialog.ProxyPassword));
             dialog.ProxyPort = FreePort();
-            server.ServerUrl = $"http://127.0.0.1:{FreePort()}/";
             await ((AsyncDelegateCommand)dialog.RightButtons[0].Command).ExecuteAsync();
 
             Assert.Null(closedWith);
