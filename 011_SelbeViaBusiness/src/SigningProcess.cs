@@ -203,32 +203,6 @@ namespace SelbeVia.Business
                 await _signingCommunicationService.SignCollectAsync(appCode, userCertificatePublicKey, digestsSigned, collect.Id, ct);
                 progressHelper.RaiseNewStep(ProgressStep.Processing);
                 ct.ThrowIfCancellationRequested();
-                // 5. Download
-                try
-                {
-                    if (documentsToSign.Where(d => !d.SignedDocumentLocalDirectory.IsNullOrEmpty()).Any())
-                    {
-                        progressHelper.RaiseNewStep(ProgressStep.Downloading);
-                        var collectData = await _signingCommunicationService.GetCollectAsync(appCode, userCertificatePublicKey, collect.Id, ct);
-                        foreach (var document in documentsToSign.Where(d => !d.SignedDocumentLocalDirectory.IsNullOrEmpty()))
-                        {
-                            var path = Path.Combine(document.SignedDocumentLocalDirectory, document.Name);
-
-                            var signedDocument = collectData.Documents.Single(d => d.Name == document.Name);
-                            var byteArray = Convert.FromBase64String(signedDocument.Content);
-                            await (await _fileSystemProvider.GetFileAsync(path)).WriteAllBytesAsync(byteArray);
-                            progressHelper.RaiseDownloadedDocument();
-                            byteArray = null;
-                        }
-                        collectData = null;
-                    }
-                }
-                catch (Exception ex)
-                {
-                    _logger.Error(nameof(DoProcessingAsync)).WithMessage("error while downloading signed documents").WithException(ex).Log();
-                    throw new SignedDocumentDownloadException(ex);
-                }
-
                 CollectStatusInfo info;
 
                 var pollWatch = System.Diagnostics.Stopwatch.StartNew();
@@ -258,6 +232,32 @@ namespace SelbeVia.Business
                         progressHelper.RaiseNewStep(ProgressStep.CompletedWithError);
                         throw new ServerTimeOutException();
                     }
+                }
+
+                // 5. Download
+                try
+                {
+                    if (documentsToSign.Where(d => !d.SignedDocumentLocalDirectory.IsNullOrEmpty()).Any())
+                    {
+                        progressHelper.RaiseNewStep(ProgressStep.Downloading);
+                        var collectData = await _signingCommunicationService.GetCollectAsync(appCode, userCertificatePublicKey, collect.Id, ct);
+                        foreach (var document in documentsToSign.Where(d => !d.SignedDocumentLocalDirectory.IsNullOrEmpty()))
+                        {
+                            var path = Path.Combine(document.SignedDocumentLocalDirectory, document.Name);
+
+                            var signedDocument = collectData.Documents.Single(d => d.Name == document.Name);
+                            var byteArray = Convert.FromBase64String(signedDocument.Content);
+                            await (await _fileSystemProvider.GetFileAsync(path)).WriteAllBytesAsync(byteArray);
+                            progressHelper.RaiseDownloadedDocument();
+                            byteArray = null;
+                        }
+                        collectData = null;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(nameof(DoProcessingAsync)).WithMessage("error while downloading signed documents").WithException(ex).Log();
+                    throw new SignedDocumentDownloadException(ex);
                 }
             }
             catch (OperationCanceledException)

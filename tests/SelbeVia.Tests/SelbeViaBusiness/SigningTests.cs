@@ -105,7 +105,10 @@ namespace SelbeVia.Tests.SelbeViaBusiness
         public async Task RefusedSignatureGivesItsMessage()
         {
             var container = await _fixture.CreateContainerAsync();
-            var provider = await AddFolderDocumentsAsync(container);
+            var provider = container.Resolve<IDocumentsSigningProvider>();
+            var path = Path.Combine(_fixture.AppInfo.Root, "refused.txt");
+            File.WriteAllText(path, "Signed by someone else");
+            provider.AddDocumentToSign(path);
             using (var otherKey = RSA.Create(2048))
             using (var other = new CertificateRequest("CN=Someone Else", otherKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)))
             {
