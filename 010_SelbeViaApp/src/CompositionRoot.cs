@@ -5,6 +5,7 @@ using ZenvoTro.CommonUI.Services;
 using ZenvoTro.Communication;
 using ZenvoTro.Communication.CommunicationServices;
 using ZenvoTro.Communication.HttpHandlers;
+using ZenvoTro.Configuration;
 using ZenvoTro.Core;
 using ZenvoTro.Core.Business;
 using ZenvoTro.Core.Communication;
@@ -81,6 +82,7 @@ namespace SelbeVia.App
             container.RegisterSingleton<CommunicationService>();
             container.RegisterSingleton<ICommunicationServiceInternal, CommunicationService>();
             container.RegisterSingleton<ICommunicationService, CommunicationService>();
+            container.RegisterSingleton<IConnectionInfo, CommunicationService>();
             container.RegisterSingleton<IServerConnectivityDetectionService, CommunicationService>();
             container.RegisterSingleton<CoreProxyAuthenticator>();
             container.RegisterSingleton<ICoreProxyAuthenticator, CoreProxyAuthenticator>();
