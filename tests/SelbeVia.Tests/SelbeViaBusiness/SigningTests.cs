@@ -20,7 +20,7 @@ namespace SelbeVia.Tests.SelbeViaBusiness
     /// <summary>
     /// Signing runs as the wizard drives them, with a certificate of the user's personal store.
     /// </summary>
-    public sealed class SigningTests : IClassFixture<BusinessFixture>, IDisposable
+    public sealed class SigningTests : IClassFixture<BusinessFixture>
     {
         private readonly BusinessFixture _fixture;
         private readonly X509Certificate2 _certificate;
@@ -28,16 +28,7 @@ namespace SelbeVia.Tests.SelbeViaBusiness
         public SigningTests(BusinessFixture fixture)
         {
             _fixture = fixture;
-            using (var key = RSA.Create(2048))
-            using (var created = new CertificateRequest("CN=SelbeVia Test Signer", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)))
-            {
-                _certificate = X509CertificateLoader.LoadPkcs12(created.Export(X509ContentType.Pfx), null, X509KeyStorageFlags.PersistKeySet | X509KeyStorageFlags.Exportable);
-            }
-            using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
-            {
-                store.Open(OpenFlags.ReadWrite);
-                store.Add(_certificate);
-            }
+            _certificate = fixture.Certificate;
         }
 
         [Fact]
@@ -118,16 +109,6 @@ namespace SelbeVia.Tests.SelbeViaBusiness
             Assert.Equal(Strings.CollectStatusErrorExceptionMessage, await provider.SignAsync(CancellationToken.None));
 
             AssertLastStep(container, ProgressStep.CompletedWithError, Strings.SignCompletedWithError);
-        }
-
-        public void Dispose()
-        {
-            using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
-            {
-                store.Open(OpenFlags.ReadWrite);
-                store.Remove(_certificate);
-            }
-            _certificate.Dispose();
         }
 
         /// <summary>

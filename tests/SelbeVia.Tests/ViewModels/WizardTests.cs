@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using SelbeVia.Business.Certificat;
@@ -119,7 +117,7 @@ namespace SelbeVia.Tests.ViewModels
             {
                 DistinguishedName = certificate.SubjectName.Name,
                 CertificateThumprint = certificate.Thumbprint,
-                PublicKey = Convert.ToBase64String(certificate.Export(X509ContentType.Cert))
+                PublicKey = Fixture.PublicKey
             });
             await NextAsync(main);
             return (SignaturePageViewModel)main.CurrentPage;
