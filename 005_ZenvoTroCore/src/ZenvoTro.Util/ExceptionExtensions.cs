@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.ExceptionServices;
 
 namespace ZenvoTro.Util
 {
@@ -19,6 +20,14 @@ namespace ZenvoTro.Util
             }
 
             return message;
+        }
+
+        /// <summary>
+        /// Throws the exception again, keeping the stack trace it was first thrown with.
+        /// </summary>
+        public static void Rethrow(this Exception exception)
+        {
+            ExceptionDispatchInfo.Capture(exception).Throw();
         }
     }
 }
