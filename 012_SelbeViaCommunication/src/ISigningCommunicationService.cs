@@ -3,10 +3,11 @@ using SelbeVia.Core.Update;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using ZenvoTro.Core.Communication;
 
 namespace SelbeVia.Communication
 {
-    public interface ISigningCommunicationService
+    public interface ISigningCommunicationService : ICommunicationServiceBase
     {
         Task<ClientInfo> GetClientInfoAsync(string applicationCode, CancellationToken cancellationToken = default);
 

@@ -372,7 +372,7 @@ namespace SelbeVia.ViewModels
             try
             {
                 // open the URL using the default registered browser in Windows
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
                 return true;
             }
             catch (Exception)

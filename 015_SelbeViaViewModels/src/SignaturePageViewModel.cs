@@ -78,7 +78,7 @@ namespace SelbeVia.ViewModels
 
                 if (_signatureProgressProvider.ProgressStep == ProgressStep.Completed
                     || _signatureProgressProvider.ProgressStep == ProgressStep.CompletedWithError
-                    || _signatureProgressProvider.ProgressStep == ProgressStep.CompletedWithError)
+                    || _signatureProgressProvider.ProgressStep == ProgressStep.Cancel)
                 {
                     SetJobProgress(false);
                 }
@@ -116,7 +116,7 @@ namespace SelbeVia.ViewModels
 
         public bool IsSignatureCompleted => SignProgressStep == ProgressStep.Completed;
 
-        public bool IsSignatureInError => SignProgressStep == ProgressStep.CompletedWithError || SignProgressStep == ProgressStep.CompletedWithError;
+        public bool IsSignatureInError => SignProgressStep == ProgressStep.CompletedWithError || SignProgressStep == ProgressStep.Cancel;
 
         public bool IsSignatureInProgress => !IsSignatureInError && !IsSignatureCompleted;
 

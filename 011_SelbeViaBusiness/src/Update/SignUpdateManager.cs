@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using SelbeVia.Communication;
@@ -76,9 +75,10 @@ namespace SelbeVia.Business.Update
                 var downloadUrl = ((SignUpdateInfo)updateInfo).DownloadUrl;
                 DownloadingUpdate?.Invoke(this, new UpdateDownloadingEventArgs());
                 var installer = await (await _fileSystemProvider.GetTempFolderAsync()).GetFileAsync(Path.GetFileName(new Uri(downloadUrl).LocalPath));
-                using (var client = new HttpClient())
+                using (var stream = await installer.OpenWriteAsync())
                 {
-                    await installer.WriteAllBytesAsync(await client.GetByteArrayAsync(downloadUrl));
+                    stream.SetLength(0);
+                    await _signingCommunicationService.DownloadAsync(downloadUrl, stream);
                 }
                 DownloadedUpdate?.Invoke(this, EventArgs.Empty);
 

@@ -169,7 +169,7 @@ namespace SelbeVia.ViewModels.Dialogs
         {
             try
             {
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
                 return true;
             }
             catch (Exception)

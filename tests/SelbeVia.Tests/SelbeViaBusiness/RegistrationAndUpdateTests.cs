@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using SelbeVia.Business.Services;
 using SelbeVia.Business.Settings;
+using SelbeVia.Communication;
 using SelbeVia.Core.Update;
 using Unity;
 using Xunit;
 using ZenvoTro.Core.Business;
+using ZenvoTro.Core.Communication;
 using ZenvoTro.Core.Configuration;
 using ZenvoTro.Core.Update;
 
@@ -53,6 +56,24 @@ namespace SelbeVia.Tests.SelbeViaBusiness
             await updateManager.CheckUpdateAsync(userInitiated);
 
             Assert.Equal(expected, raised);
+        }
+
+        [Fact]
+        public async Task UpdateInstallerIsDownloadedThroughTheProxyOfTheSettings()
+        {
+            var container = await _fixture.CreateContainerAsync();
+            var server = container.Resolve<ISettingsProvider>().GetSettings<ServerSettings>();
+            var proxy = new ProxyProfile { Guid = Guid.NewGuid(), HostName = "127.0.0.1", Port = new Uri(_fixture.ServerUrl).Port, IsServerProxy = true };
+            (server.Profiles, server.ProxyProfile) = (new List<ProxyProfile> { proxy }, proxy.Guid);
+            await container.Resolve<ISigningCommunicationService>().InitializeClientAndProxyAsync();
+            var updateManager = container.Resolve<IUpdateManager>();
+            var downloaded = false;
+            updateManager.DownloadedUpdate += (s, e) => downloaded = true;
+
+            await Record.ExceptionAsync(() => updateManager.DownloadAndInstallUpdateAsync(new SignUpdateInfo { DownloadUrl = "http://updates.example/api/folders/demo-folder/documents/agreement.txt" }));
+
+            Assert.True(downloaded);
+            Assert.Contains("GET /api/folders/demo-folder/documents/agreement.txt", _fixture.Requests);
         }
     }
 }

@@ -89,6 +89,41 @@ namespace SelbeVia.Tests.ViewModels
             Assert.Equal(Host.AppInfo.Root, Host.Launched);
         }
 
+        [Fact]
+        public async Task SupportAndLicenceTermsOpenTheirUrlsInTheBrowser()
+        {
+            var main = await EnterCodeAsync(null);
+            var opened = Path.Combine(Host.AppInfo.Root, "opened.txt");
+            var opener = Path.Combine(Host.AppInfo.Root, "bin", "xdg-open");
+            Directory.CreateDirectory(Path.GetDirectoryName(opener));
+            File.WriteAllText(opener, "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
+            File.SetUnixFileMode(opener, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.GetDirectoryName(opener) + Path.PathSeparator + path);
+            try
+            {
+                main.SupportCommand.Execute(null);
+                await WaitForLinesAsync(opened, 1);
+                main.AboutCommand.Execute(null);
+                ((AboutDialogViewModel)Host.Dialog).LicenseTermsCommand.Execute(null);
+
+                Assert.Equal(new[] { "https://support.example/", "https://support.example/terms" }, await WaitForLinesAsync(opened, 2));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
+        private static async Task<string[]> WaitForLinesAsync(string file, int count)
+        {
+            for (var i = 0; i < 100 && !(File.Exists(file) && File.ReadAllLines(file).Length >= count); i++)
+            {
+                await Task.Delay(100);
+            }
+            return File.ReadAllLines(file);
+        }
+
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

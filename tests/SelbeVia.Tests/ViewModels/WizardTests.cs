@@ -102,7 +102,7 @@ namespace SelbeVia.Tests.ViewModels
             var signature = await SignAsync(main);
 
             Assert.True(couldCancel);
-            Assert.Equal((ProgressStep.Cancel, false), (signature.SignProgressStep, main.JobInProgress));
+            Assert.Equal((ProgressStep.Cancel, false, false), (signature.SignProgressStep, main.JobInProgress, signature.IsSignatureInProgress));
             Assert.Equal(0, Host.QuitCount);
         }
 
