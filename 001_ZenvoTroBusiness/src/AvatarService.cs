@@ -55,10 +55,19 @@ namespace ZenvoTro.Business
 				using (var fs = await cacheFileData.LocalFile.OpenWriteAsync())
 				{
 					fs.SetLength(0);
-					await _communicationService.DownloadAsync(relativeUrl, fs, r =>
+					try
 					{
-						r.Headers.Accept.ParseAdd("image/png");
-					}, progress: null, cancellationToken: cancellationToken);
+						await _communicationService.DownloadAsync(relativeUrl, fs, r =>
+						{
+							r.Headers.Accept.ParseAdd("image/png");
+						}, progress: null, cancellationToken: cancellationToken);
+					}
+					catch
+					{
+						// An empty cache file is not valid, so the avatar is downloaded again next time
+						fs.SetLength(0);
+						throw;
+					}
 				}
 			}
 

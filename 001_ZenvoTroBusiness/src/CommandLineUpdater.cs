@@ -141,7 +141,7 @@ namespace ZenvoTro.Business
 
 			var arguments = _interop.CommandLineToArgs(argumentsString);
 			string executor = arguments[0]; // may be relative and context dependent
-			string commandLineArguments =string.Join(" ", arguments.Skip(1));
+			string commandLineArguments =string.Join(" ", arguments.Skip(1).Select(a => a.Any(char.IsWhiteSpace) ? "\"" + a + "\"" : a));
 
 			metadata.TryGetValue("nonAdmin", out string nonAdminValue);
 			if (!bool.TryParse(nonAdminValue, out bool nonAdmin))

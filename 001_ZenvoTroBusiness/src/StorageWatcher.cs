@@ -178,6 +178,7 @@ namespace ZenvoTro.Business
                 _watchCancellationTokenSource.Cancel();
                 await _watchTask;
                 _watchTask = null;
+                _watchCancellationTokenSource.Dispose();
                 _watchCancellationTokenSource = null;
             }
         }

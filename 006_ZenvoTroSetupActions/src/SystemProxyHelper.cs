@@ -50,7 +50,7 @@ namespace ZenvoTro.SetupActions
                         userName = parts[0];
                     }
 
-                    credentials = new NetworkCredential(userName, password, domain);
+                    credentials = new NetworkCredential(userName, Uri.UnescapeDataString(password), domain);
                     return true;
                 }
 

@@ -12,9 +12,11 @@ namespace ZenvoTro.Windows
             try
             {
                 using var wmiObject = new ManagementClass(wmiClass);
-                foreach (var o in wmiObject.GetInstances().Cast<ManagementObject>())
+                using var instances = wmiObject.GetInstances();
+                foreach (var o in instances.Cast<ManagementObject>())
                 {
-                    var fieldValue = o.Properties[property].Value;
+                    using var instance = o;
+                    var fieldValue = instance.Properties[property].Value;
                     if (fieldValue != null)
                     {
                         result = new WMIFieldInstance
@@ -26,7 +28,7 @@ namespace ZenvoTro.Windows
                         return true;
                     }
                     result = null;
-                    return false;
+                    continue;
                 }
             }
             catch
@@ -50,10 +52,12 @@ namespace ZenvoTro.Windows
 
             using (var wmiSearcher = new ManagementObjectSearcher(query))
             {
+                using var results = wmiSearcher.Get();
                 var list = new List<TResult>();
-                foreach (var o in wmiSearcher.Get())
+                foreach (var o in results)
                 {
-                    list.Add(resultConverter(o));
+                    using var instance = o;
+                    list.Add(resultConverter(instance));
                 }
                 return list;
             }

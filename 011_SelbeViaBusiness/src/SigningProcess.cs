@@ -65,6 +65,7 @@ namespace SelbeVia.Business
             string errorMessage = null;
 
             _progressEventHelper.Initialize(documentsToSign.Count);
+            _collect = null;
 
             _logger.Info("*******************************************").Log();
             _logger.Info($"Starting Signature ({_appInfoProvider.ProductName} v{_appInfoProvider.Version})").Log();
@@ -86,7 +87,8 @@ namespace SelbeVia.Business
                     var appSettings = _settingsProvider.GetSettings<SignSettings>();
                     try
                     {
-                        await _signingCommunicationService.CancelCollectAsync(appSettings.ApplicationCode, userCertificatePublicKey, _collect.Id);
+                        if (_collect != null)
+                            await _signingCommunicationService.CancelCollectAsync(appSettings.ApplicationCode, userCertificatePublicKey, _collect.Id);
                     }
                     catch (Exception ex)
                     {
@@ -254,7 +256,7 @@ namespace SelbeVia.Business
                         collectData = null;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!(ex is OperationCanceledException))
                 {
                     _logger.Error(nameof(DoProcessingAsync)).WithMessage("error while downloading signed documents").WithException(ex).Log();
                     throw new SignedDocumentDownloadException(ex);

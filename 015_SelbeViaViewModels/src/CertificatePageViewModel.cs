@@ -45,7 +45,7 @@ namespace SelbeVia.ViewModels
             _settingsProvider = settingsProvider;
             _certificateSelectionUi = certificateSelectionUi;
             Certificates = new ObservableCollection<CertificatViewModel>();
-            _logger = loggerFactory.CreateLogger<CertificatViewModel>();
+            _logger = loggerFactory.CreateLogger<CertificatePageViewModel>();
         }
 
         public ICommand DisplayCertificateCommand =>

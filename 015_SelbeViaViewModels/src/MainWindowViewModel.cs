@@ -232,9 +232,9 @@ namespace SelbeVia.ViewModels
             get { return _jobInProgress; }
             set
             {
+                Set(ref _jobInProgress, value);
                 OnPropertyChanged(nameof(CurrentStep));
                 OnPropertyChanged(nameof(CurrentStepProgress));
-                Set(ref _jobInProgress, value);
             }
         }
 

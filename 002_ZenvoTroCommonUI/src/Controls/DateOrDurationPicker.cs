@@ -144,6 +144,7 @@ public class DateOrDurationPicker : DatePicker
     #region private event handlers
     private void DateOrDurationPicker_Loaded(object sender, RoutedEventArgs e)
     {
+        Loaded -= DateOrDurationPicker_Loaded;
         Initialize();
         SelectedDateChanged += DateOrDurationPicker_SelectedDateChanged;
         RefreshBlackoutDates();

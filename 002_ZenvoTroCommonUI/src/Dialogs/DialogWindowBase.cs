@@ -141,10 +141,10 @@ namespace ZenvoTro.CommonUI.Dialogs
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
+            _isClosed = true;
             if (DataContext is not IDialogViewModel dialogViewModel) return;
             dialogViewModel.CloseRequested -= ViewModelCloseRequested;
             dialogViewModel.OnClosed(DialogResult);
-            _isClosed = true;
         }
 
         protected void OnButtonClick(object sender, RoutedEventArgs e)
@@ -169,10 +169,13 @@ namespace ZenvoTro.CommonUI.Dialogs
             {
                 throw new InvalidOperationException("Cannot show a closed window");
             }
+            // The first time the window becomes visible, DialogWindow_IsVisibleChanged calls OnShow
+            bool wasShown = IsLoaded;
             Show();
 
             Activate();
-            (DataContext as IDialogViewModel)?.OnShow();
+            if (wasShown)
+                (DataContext as IDialogViewModel)?.OnShow();
         }
 
         bool IWindow.IsClosed => _isClosed;

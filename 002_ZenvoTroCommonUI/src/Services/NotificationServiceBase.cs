@@ -62,7 +62,7 @@ namespace ZenvoTro.CommonUI.Services
             {
                 ToastContentBuilder builder = new ToastContentBuilder()
                     // Title
-                    .AddText(title)
+                    .AddText(title ?? string.Empty)
                     // Description
                     .AddText(text);
 

@@ -186,9 +186,12 @@ namespace ZenvoTro.Communication.CommunicationServices
 
         public async Task CheckConnectionSettingsAsync(string serverUrl, string workspace, ProxyProfile proxyProfile, CancellationToken cancellationToken)
         {
-            var proxy = await _proxyInitializationService.GetProxyFromProfileAsync(proxyProfile, GetBaseAddress(), async (p, ct) =>
+            var proxy = await _proxyInitializationService.GetProxyFromProfileAsync(proxyProfile, new Uri(serverUrl.EnsureEndsWith("/")), async (p, ct) =>
             {
-                await CheckProxyAsync(p, ct).ConfigureAwait(false);
+                using (var checkClient = CreateNewLightClient(p, false, serverUrl))
+                {
+                    await CheckServerConnectivityCoreAsync(checkClient, null, ct).ConfigureAwait(false);
+                }
             }, cancellationToken).ConfigureAwait(false);
 
             using (var client = CreateNewLightClient(proxy, true, serverUrl: serverUrl))

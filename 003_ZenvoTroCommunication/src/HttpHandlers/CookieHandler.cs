@@ -131,7 +131,15 @@ namespace ZenvoTro.Communication.HttpHandlers
 
 				if (cookie == null)
 				{
-					cookie = new Cookie(name, value);
+					try
+					{
+						cookie = new Cookie(name, value);
+					}
+					catch (CookieException)
+					{
+						// A cookie whose name or value is not valid is ignored
+						return null;
+					}
 					continue;
 				}
 
@@ -176,7 +184,7 @@ namespace ZenvoTro.Communication.HttpHandlers
 			if (cookie != null)
 			{
 				if (cookie.Path.IsNullOrEmpty())
-					cookie.Path = uri.AbsolutePath;
+					cookie.Path = uri.AbsolutePath.Substring(0, Math.Max(1, uri.AbsolutePath.LastIndexOf('/')));
 				if (cookie.Domain.IsNullOrEmpty())
 					cookie.Domain = uri.Authority;
 			}

@@ -28,7 +28,7 @@ namespace ZenvoTro.Core.Business
         /// <inheritdoc />
         public override string ToString()
         {
-            return $"TotalSize: {TotalSize}, Folders: {TotalFolderCount}, Files: {TotalFileCount}, Path: {string.Join("/", Path.Select(x => $"{x.Name} ({x.Id})"))}";
+            return $"TotalSize: {TotalSize}, Folders: {TotalFolderCount}, Files: {TotalFileCount}, Path: {string.Join("/", Path?.Select(x => $"{x.Name} ({x.Id})") ?? Enumerable.Empty<string>())}";
         }
     }
 }

@@ -165,6 +165,7 @@ namespace ZenvoTro.Core.Logging
                     .WithException(ex)
                     .WithMessage("Error during generation of zipped log files")
                     .Log();
+                throw;
             }
         }
 

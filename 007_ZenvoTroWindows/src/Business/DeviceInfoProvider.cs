@@ -59,7 +59,7 @@ namespace ZenvoTro.Windows.Business
             private static volatile Version _windowsVersionNumber;
 
             [DllImport("ntdll.dll")]
-            private static extern int RtlGetVersion(out OSVERSIONINFOEX lpVersionInformation);
+            private static extern int RtlGetVersion(ref OSVERSIONINFOEX lpVersionInformation);
 
             public static string GetWindowsVersionString()
             {
@@ -67,6 +67,7 @@ namespace ZenvoTro.Windows.Business
                 {
                     var info = new OSVERSIONINFOEX();
                     info.OSVersionInfoSize = Marshal.SizeOf(info);
+                    RtlGetVersion(ref info);
                     Version version = GetWindowsVersionNumber();
                     var operatingSystem = new OperatingSystem(PlatformID.Win32NT, version);
                     _windowsVersionString = string.IsNullOrEmpty(info.CSDVersion) ? operatingSystem.VersionString : operatingSystem.VersionString + " " + info.CSDVersion;
@@ -80,7 +81,7 @@ namespace ZenvoTro.Windows.Business
                 {
                     var info = new OSVERSIONINFOEX();
                     info.OSVersionInfoSize = Marshal.SizeOf(info);
-                    if (RtlGetVersion(out info) != 0)
+                    if (RtlGetVersion(ref info) != 0)
                         throw new InvalidOperationException("InvalidOperation_RtlGetVersion");
                     _windowsVersionNumber = new Version(
                         info.MajorVersion,
@@ -91,6 +92,7 @@ namespace ZenvoTro.Windows.Business
                 return _windowsVersionNumber;
             }
 
+            [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
             private struct OSVERSIONINFOEX
             {
                 internal int OSVersionInfoSize;
@@ -138,7 +140,7 @@ namespace ZenvoTro.Windows.Business
         private static string GetOfficeLicenseNameOrDefault()
         {
             string licenseClass;
-            if (Environment.OSVersion.Version <= new Version(6, 1))
+            if (Environment.OSVersion.Version < new Version(6, 2))
             {
                 // Windows 7 or less
                 licenseClass = "OfficeSoftwareProtectionProduct";

@@ -118,7 +118,7 @@ namespace ZenvoTro.Windows.Business
 		private NamedPipeServerStream CreateNamedPipe()
 		{
 			var pipeSecurity = new PipeSecurity();
-			var sid = new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null);
+			var sid = WindowsIdentity.GetCurrent().User;
 			pipeSecurity.AddAccessRule(new PipeAccessRule(sid, PipeAccessRights.ReadData | PipeAccessRights.WriteData | PipeAccessRights.ReadAttributes | PipeAccessRights.WriteAttributes | PipeAccessRights.ReadExtendedAttributes | PipeAccessRights.WriteExtendedAttributes | PipeAccessRights.CreateNewInstance | PipeAccessRights.ReadPermissions, AccessControlType.Allow));
 			return NamedPipeServerStreamAcl.Create(_pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Message, PipeOptions.None, BufferSize, BufferSize, pipeSecurity);
 		}
@@ -180,6 +180,8 @@ namespace ZenvoTro.Windows.Business
 			{
 				_pipeServer?.Dispose();
 				_pipeServer = null;
+				if (!signalized)
+					_startedEvent.Set();
 			}
 		}
 	}

@@ -79,6 +79,8 @@ namespace ZenvoTro.Windows.Win32
                     throw new CannotReplaceDirectoryException("This method cannot replace directories.", exception);
 
                 // Delete the file in a separate step instead of as part of the replace with delete flag (doesn't seem to work)
+                if (backupFileName != null)
+                    File.Copy(replacedFileName, backupFileName, true);
                 File.Delete(replacedFileName);
                 File.Move(replacementFileName, replacedFileName);
             }

@@ -10,13 +10,15 @@ namespace ZenvoTro.Windows.Win32
     {
         public static SkiaPortableImage Create(Icon icon)
         {
-            SKImage skImage = SKImage.FromBitmap(icon.ToBitmap().ToSKBitmap());
+            using var bitmap = icon.ToBitmap();
+            using var skBitmap = bitmap.ToSKBitmap();
+            SKImage skImage = SKImage.FromBitmap(skBitmap);
             return skImage != null ? new SkiaPortableImage(skImage) : null;
         }
         
         public static SkiaPortableImage Create(Stream stream)
         {
-            SKBitmap imageBitmap = SKBitmap.Decode(stream);
+            using SKBitmap imageBitmap = SKBitmap.Decode(stream);
             SKImage skImage = null;
 
             if (imageBitmap != null)

@@ -30,7 +30,7 @@ namespace SelbeVia.App.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return (Visibility)value == Visibility.Visible;
+            return ((Visibility)value == Visibility.Visible) != Invert;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace SelbeVia.App.Converters
 			{
 				string res = m.Value;
 				res = res.Replace("[", "").Replace("]", "");
-				format = exp.Replace( format, Strings.ResourceManager.GetString( res ));
+				format = exp.Replace( format, match => Strings.ResourceManager.GetString( match.Groups[1].Value ));
 			}
 			
 			TimeSpan time;

@@ -188,13 +188,31 @@ namespace SelbeVia.Communication.Services
 
         private Exception ParseError(string responseErrorBody, HttpStatusCode httpStatusCode, Exception originalException, string applicationCode)
         {
-            var error = JsonConvert.DeserializeObject<ErrorDTO>(responseErrorBody);
+            ErrorDTO error;
+            try
+            {
+                error = JsonConvert.DeserializeObject<ErrorDTO>(responseErrorBody);
+            }
+            catch (JsonException)
+            {
+                error = null;
+            }
+
             if (error?.Label == null)
             {
                 return base.ParseError(responseErrorBody, httpStatusCode, originalException);
             }
 
-            var code = new JValue(error.Label).ToObject<SignServerExceptionCode>();
+            SignServerExceptionCode code;
+            try
+            {
+                code = new JValue(error.Label).ToObject<SignServerExceptionCode>();
+            }
+            catch (ArgumentException)
+            {
+                code = SignServerExceptionCode.Unknown;
+            }
+
             switch (code)
             {
                 case SignServerExceptionCode.DistinguishedNameUnknown:

@@ -42,6 +42,21 @@ namespace SelbeVia.Tests.Business
             Assert.Equal((expectedLaunch, "/tmp/updates/setup-2.81.exe", "/VERYSILENT /NORESTART"), Assert.Single(_launcher.Launches));
         }
 
+        [Fact]
+        public async Task QuotesTheInstallerPathThatHoldsASpace()
+        {
+            var updater = await CreateUpdaterAsync();
+            var update = new UpdateInfo
+            {
+                Version = new Version(2, 81),
+                Metadata = new Dictionary<string, string> { ["updateCommandLine"] = "\"{msiExec}\" /i \"{installerFilename}\" /qn" },
+            };
+
+            await updater.ExecuteAsync("/tmp/my updates/setup-2.81.msi", update, CancellationToken.None);
+
+            Assert.Equal((nameof(ILauncher.RunAsAdmin), "msiexec.exe", "/i \"/tmp/my updates/setup-2.81.msi\" /qn"), Assert.Single(_launcher.Launches));
+        }
+
         [Theory]
         [InlineData(SignatureVerificationResult.NoSignature, true, typeof(SignatureVerificationException))]
         [InlineData(SignatureVerificationResult.Valid, false, typeof(PublicKeyPinningException))]

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using ZenvoTro.Communication;
+using ZenvoTro.Communication.HttpHandlers;
 using ZenvoTro.Core.Business;
 using ZenvoTro.Core.Business.Exceptions;
 using ZenvoTro.Core.Communication;
@@ -111,6 +113,26 @@ namespace SelbeVia.Tests.Communication
             }
 
             Assert.Equal(new[] { null, "session=abc", null }, server.Requests.ConvertAll(r => r.Headers["Cookie"]));
+        }
+
+        [Fact]
+        public async Task CookieWithoutPathIsSentToItsFolderAndAnInvalidOneIsIgnored()
+        {
+            using var server = new TestHttpServer((i, response) =>
+            {
+                if (i == 0)
+                {
+                    response.AppendHeader("Set-Cookie", "=no-name");
+                    response.AppendHeader("Set-Cookie", "session=abc");
+                }
+                return "{}";
+            });
+            using var client = new HttpClient(new CookieHandler(new CookieStore()) { InnerHandler = new HttpClientHandler { UseCookies = false } });
+
+            (await client.GetAsync(server.Url + "api/collects/c1/status")).EnsureSuccessStatusCode();
+            (await client.PostAsync(server.Url + "api/collects/c1/cancel", null)).EnsureSuccessStatusCode();
+
+            Assert.Equal(new[] { null, "session=abc" }, server.Requests.ConvertAll(r => r.Headers["Cookie"]));
         }
 
         [Fact]

@@ -9,7 +9,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using SelbeVia.Core.Business;
 using SelbeVia.Core.Exceptions;
+using SelbeVia.Tests.Communication;
 using Xunit;
+using ZenvoTro.Core.Business.Exceptions;
 
 namespace SelbeVia.Tests.SelbeViaCommunication
 {
@@ -40,6 +42,19 @@ namespace SelbeVia.Tests.SelbeViaCommunication
             var ex = await Assert.ThrowsAsync<UnknownApplicationCodeException>(() => _fixture.Service.GetClientInfoAsync("NO-SUCH-APP"));
 
             Assert.Equal("NO-SUCH-APP", ex.ApplicationCode);
+        }
+
+        [Fact]
+        public async Task ErrorPageThatIsNotJsonGivesTheErrorOfItsStatus()
+        {
+            using var proxy = new TestHttpServer((i, response) =>
+            {
+                response.StatusCode = 500;
+                return "<html><body>Proxy error</body></html>";
+            });
+            var service = await _fixture.CreateServiceAsync(proxy.Url);
+
+            await Assert.ThrowsAsync<InternalServerErrorException>(() => service.GetClientInfoAsync(AppCode));
         }
 
         [Fact]

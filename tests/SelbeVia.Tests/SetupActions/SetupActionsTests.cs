@@ -1,10 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using SelbeVia.SetupActions;
 using Xunit;
+using ZenvoTro.SetupActions;
 
 namespace SelbeVia.Tests.SetupActions
 {
@@ -83,6 +85,15 @@ namespace SelbeVia.Tests.SetupActions
             Assert.Equal(-1, new SelteVoSetupActionPerformer().Process(new[] { "UnknownAction" }));
         }
 
+        [Fact]
+        public void SystemProxyCredentialsAreUnescaped()
+        {
+            Assert.True(new SystemProxyHelper(new TestSetupActionsLogger()).TryParse("http://CORP%5Cada:p%40ss%3Bword@proxy.corp:8080/", out Uri proxy, out NetworkCredential credentials));
+
+            Assert.Equal(new Uri("http://proxy.corp:8080/"), proxy);
+            Assert.Equal(("CORP", "ada", "p@ss;word"), (credentials.Domain, credentials.UserName, credentials.Password));
+        }
+
         private int Run(params string[] args)
         {
             var startInfo = new ProcessStartInfo("dotnet")
@@ -107,6 +118,13 @@ namespace SelbeVia.Tests.SetupActions
         private static string Base64(string text)
         {
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+        }
+
+        private class TestSetupActionsLogger : ISetupActionsLogger
+        {
+            public void Log(string log)
+            {
+            }
         }
     }
 }
