@@ -27,8 +27,6 @@ namespace ZenvoTro.Windows
                         };
                         return true;
                     }
-                    result = null;
-                    continue;
                 }
             }
             catch

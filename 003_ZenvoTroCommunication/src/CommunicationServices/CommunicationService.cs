@@ -188,10 +188,7 @@ namespace ZenvoTro.Communication.CommunicationServices
         {
             var proxy = await _proxyInitializationService.GetProxyFromProfileAsync(proxyProfile, new Uri(serverUrl.EnsureEndsWith("/")), async (p, ct) =>
             {
-                using (var checkClient = CreateNewLightClient(p, false, serverUrl))
-                {
-                    await CheckServerConnectivityCoreAsync(checkClient, null, ct).ConfigureAwait(false);
-                }
+                await CheckProxyAsync(p, serverUrl, ct).ConfigureAwait(false);
             }, cancellationToken).ConfigureAwait(false);
 
             using (var client = CreateNewLightClient(proxy, true, serverUrl: serverUrl))

@@ -244,9 +244,17 @@ namespace ZenvoTro.Communication.CommunicationServices
         /// <summary>
         /// Checks that the server answers through a proxy.
         /// </summary>
-        protected async Task CheckProxyAsync(IWebProxy proxy, CancellationToken cancellationToken)
+        protected Task CheckProxyAsync(IWebProxy proxy, CancellationToken cancellationToken)
         {
-            using (HttpClient client = CreateNewLightClient(proxy, false))
+            return CheckProxyAsync(proxy, null, cancellationToken);
+        }
+
+        /// <summary>
+        /// Checks that the server at <paramref name="serverUrl"/> (<c>null</c> for <see cref="GetBaseAddress"/>) answers through a proxy.
+        /// </summary>
+        protected async Task CheckProxyAsync(IWebProxy proxy, string serverUrl, CancellationToken cancellationToken)
+        {
+            using (HttpClient client = CreateNewLightClient(proxy, false, serverUrl))
             {
                 await CheckServerConnectivityCoreAsync(client, null, cancellationToken).ConfigureAwait(false);
             }

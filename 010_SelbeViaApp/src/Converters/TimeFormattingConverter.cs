@@ -22,8 +22,6 @@ namespace SelbeVia.App.Converters
 			
 			if ( m.Success)
 			{
-				string res = m.Value;
-				res = res.Replace("[", "").Replace("]", "");
 				format = exp.Replace( format, match => Strings.ResourceManager.GetString( match.Groups[1].Value ));
 			}
 			
