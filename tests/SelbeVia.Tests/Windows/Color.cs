@@ -1,5 +1,5 @@
 // Stands in for WPF's System.Windows.Media.Color, the RGB carrier of the linked colour conversions of
-// 007_ZenvoTroWindows (Util/HSVColor.cs, Util/HSLColor.cs), which this net10.0 project cannot reference.
+// ZenvoTro.Windows (Util/HSVColor.cs, Util/HSLColor.cs), which this net10.0 project cannot reference.
 namespace System.Windows.Media
 {
     public struct Color
