@@ -8,7 +8,7 @@ namespace SelbeVia.SetupActions
 {
     internal class SettingsService
     {
-        public static void SetGeneralInfo(SelteVoSetupInfo setupInfo, ISetupActionsLogger logger)
+        public static void SetGeneralInfo(SelbeViaSetupInfo setupInfo, ISetupActionsLogger logger)
         {
             if (string.IsNullOrWhiteSpace(setupInfo.Language))
             {

@@ -14,13 +14,13 @@ namespace SetupActions
 			log.Log("launching SetupActions with parameters " + string.Join( " ", parameters ));
 			log.Log("CommandLine = " + Environment.CommandLine);
 			WebRequest.DefaultWebProxy.Credentials = CredentialCache.DefaultNetworkCredentials;
-			SelteVoSetupInfo setupInfo;
+			SelbeViaSetupInfo setupInfo;
 			if( !Parser.TryParse( parameters, out setupInfo ) )
 			{
 				log.Log("failed to parse command line");
 				return -1;
 			}
-			SelteVoSetupActionPerformer actionsPerformer = new SelteVoSetupActionPerformer();
+			SelbeViaSetupActionPerformer actionsPerformer = new SelbeViaSetupActionPerformer();
 			return actionsPerformer.PerformAction( setupInfo, log );
 		}
 	}

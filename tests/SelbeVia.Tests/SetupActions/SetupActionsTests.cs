@@ -73,7 +73,7 @@ namespace SelbeVia.Tests.SetupActions
                 Assert.Contains($"if setupInfo.{name} <> '' then", external);
                 Assert.Contains($"' -{name} ' + Encode64(GetStringAsUtf8(setupInfo.{name}))", external);
             }
-            foreach (string action in Enum.GetNames(typeof(SelteVoSetupAction)))
+            foreach (string action in Enum.GetNames(typeof(SelbeViaSetupAction)))
             {
                 Assert.Contains($"RunSetupActions('{action}', setupInfo)", external);
             }
@@ -82,7 +82,7 @@ namespace SelbeVia.Tests.SetupActions
         [Fact]
         public void Process_WithBadCommandLine_ReturnsMinusOne()
         {
-            Assert.Equal(-1, new SelteVoSetupActionPerformer().Process(new[] { "UnknownAction" }));
+            Assert.Equal(-1, new SelbeViaSetupActionPerformer().Process(new[] { "UnknownAction" }));
         }
 
         [Fact]

@@ -4,10 +4,10 @@ using System.Text;
 
 namespace SelbeVia.SetupActions
 {
-    public class SelteVoSetupInfo
+    public class SelbeViaSetupInfo
     {
         [RequiredArgument(0, "action", "Action to perform", false)]
-        public SelteVoSetupAction Action { get; set; }
+        public SelbeViaSetupAction Action { get; set; }
 
         [OptionalArgument("", "language", "Language", false)]
         public string Language64 { get; set; }

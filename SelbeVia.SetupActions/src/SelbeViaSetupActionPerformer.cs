@@ -5,7 +5,7 @@ using System.Net;
 
 namespace SelbeVia.SetupActions
 {
-    public class SelteVoSetupActionPerformer
+    public class SelbeViaSetupActionPerformer
     {
         public int Process(string[] args)
         {
@@ -14,7 +14,7 @@ namespace SelbeVia.SetupActions
             logger.Log("CommandLine = " + Environment.CommandLine);
             // Set default proxy credentials for all requests
             WebRequest.DefaultWebProxy.Credentials = CredentialCache.DefaultNetworkCredentials;
-            if (!Parser.TryParse(args, out SelteVoSetupInfo setupInfo))
+            if (!Parser.TryParse(args, out SelbeViaSetupInfo setupInfo))
             {
                 logger.Log("failed to parse command line");
                 return -1;
@@ -22,18 +22,18 @@ namespace SelbeVia.SetupActions
             return PerformAction(setupInfo, logger);
         }
 
-        public virtual int PerformAction(SelteVoSetupInfo setupInfo, ISetupActionsLogger logger)
+        public virtual int PerformAction(SelbeViaSetupInfo setupInfo, ISetupActionsLogger logger)
         {
             try
             {
                 switch (setupInfo.Action)
                 {
-                    case SelteVoSetupAction.SetGeneralInfo:
+                    case SelbeViaSetupAction.SetGeneralInfo:
                         SettingsService.SetGeneralInfo(setupInfo, logger);
                         break;
-                    case SelteVoSetupAction.GenerateIssFiles:
-                        string[] setupActionNames = Enum.GetNames(typeof(SelteVoSetupAction));
-                        return IssFilesGenerationService.GenerateIssFiles(typeof(SelteVoSetupInfo), setupActionNames, logger);
+                    case SelbeViaSetupAction.GenerateIssFiles:
+                        string[] setupActionNames = Enum.GetNames(typeof(SelbeViaSetupAction));
+                        return IssFilesGenerationService.GenerateIssFiles(typeof(SelbeViaSetupInfo), setupActionNames, logger);
                     default:
                         throw new NotSupportedException("this action is not supported");
                 }

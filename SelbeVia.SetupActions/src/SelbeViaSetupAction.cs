@@ -1,6 +1,6 @@
 namespace SelbeVia.SetupActions
 {
-    public enum SelteVoSetupAction
+    public enum SelbeViaSetupAction
     {
         SetGeneralInfo=0, GenerateIssFiles=1
     }
