@@ -39,8 +39,7 @@ namespace SelbeVia.Core.Utils
 				throw new ArgumentException("The provided Hash algorithm is invalid.", nameof(hashAlgorithmName));
 			}
 			var publicKeyDER = certificate.ExportPublicDERCertificate();
-			var publicKeyDERHash = hashAlgo.ComputeHash(publicKeyDER);
-			return publicKeyDERHash;
+			return hashAlgo.ComputeHash(publicKeyDER);
 		}
 
 		public static string GetCertHashString(this X509Certificate2 certificate, HashAlgorithmName hashAlgorithmName)
