@@ -142,10 +142,10 @@ namespace ZenvoTro.Windows.Business
 						{
 							_pipeServer.WaitForConnection();
 							var message = _pipeServer.ReceiveMessage<ShellExtensionMessage>();
-							var q = ProcessMessage(message);
-							if (q != null)
+							var reply = ProcessMessage(message);
+							if (reply != null)
 							{
-								_pipeServer.SendMessage(q);
+								_pipeServer.SendMessage(reply);
 							}
 						}
 						finally

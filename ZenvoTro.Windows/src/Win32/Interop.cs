@@ -223,7 +223,7 @@ namespace ZenvoTro.Windows.Win32
 
         public string[] CommandLineToArgs(string commandLine)
         {
-            var parsedArgv = NativeMethods.CommandLineToArgvW(commandLine, out var argv);
+            var parsedArgv = NativeMethods.CommandLineToArgvW(commandLine, out var argc);
 
             if (parsedArgv == IntPtr.Zero)
             {
@@ -232,7 +232,7 @@ namespace ZenvoTro.Windows.Win32
 
             try
             {
-                var result = new string[ argv ];
+                var result = new string[ argc ];
 
                 for (var i = 0; i < result.Length; i++)
                 {
@@ -377,12 +377,12 @@ namespace ZenvoTro.Windows.Win32
 
         public void GetStorageInfo(string path, out long totalSpace, out long availableFreeSpace)
         {
-            if (!NativeMethods.GetDiskFreeSpaceEx(path, out var temp, out var total, out _))
+            if (!NativeMethods.GetDiskFreeSpaceEx(path, out var available, out var total, out _))
             {
                 Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
             }
             totalSpace = (long)total;
-            availableFreeSpace = (long)temp;
+            availableFreeSpace = (long)available;
         }
 
         /// <summary>
