@@ -32,7 +32,7 @@ namespace ZenvoTro.Windows.Util
 				}
 				using (key)
 				{
-					key?.SetValue(executableName, unchecked(11000), RegistryValueKind.DWord); // IE 11, Edge mode : https://msdn.microsoft.com/en-us/library/ee330730(v=vs.85).aspx#browser_emulation
+					key?.SetValue(executableName, 11000, RegistryValueKind.DWord); // IE 11, Edge mode : https://msdn.microsoft.com/en-us/library/ee330730(v=vs.85).aspx#browser_emulation
 				}
 			}
 			catch (Exception e)

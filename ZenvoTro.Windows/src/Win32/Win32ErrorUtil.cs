@@ -17,7 +17,7 @@ namespace ZenvoTro.Windows.Win32
         public static int GetWin32ErrorForHR(int hresult)
         {
             if (Win32ErrorUtil.IsWin32Error(hresult))
-                return (int)0xffff & hresult;
+                return 0xffff & hresult;
             else
                 return 0;
         }
