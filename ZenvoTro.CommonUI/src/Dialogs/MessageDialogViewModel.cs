@@ -38,10 +38,10 @@ namespace ZenvoTro.CommonUI.Dialogs
         public void AddButton(MessageDialogResult result, MessageDialogResult defaultResult, MessageDialogResult cancelResult)
         {
             // Indexes of the system's message box button texts.
-            int text = result == MessageDialogResult.Yes ? 5 : result == MessageDialogResult.No ? 6 : 0;
+            int textIndex = result == MessageDialogResult.Yes ? 5 : result == MessageDialogResult.No ? 6 : 0;
             RightButtons.Add(new DialogButton
             {
-                Text = Marshal.PtrToStringUni(MB_GetString(text)),
+                Text = Marshal.PtrToStringUni(MB_GetString(textIndex)),
                 IsDefault = result == defaultResult,
                 IsCancel = result == cancelResult,
                 Command = new DelegateCommand(() =>
