@@ -111,13 +111,13 @@ namespace SelbeVia.ViewModels
                     .GetCompatibleCertificates(StoreName.My, StoreLocation.CurrentUser);
 
                 Certificates.Clear();
-                foreach (var r in certs.Select(certDetails => _viewModelFactory.Create(() => new CertificatViewModel(certDetails))))
+                foreach (var certificate in certs.Select(certDetails => _viewModelFactory.Create(() => new CertificatViewModel(certDetails))))
                 {
-                    if (String.Equals(_documentsSigningProvider.CertificateThumbprint, r.CertificateThumprint))
+                    if (String.Equals(_documentsSigningProvider.CertificateThumbprint, certificate.CertificateThumprint))
                     {
-                        SelectedCertificate = r;
+                        SelectedCertificate = certificate;
                     }
-                    Certificates.Add(r);
+                    Certificates.Add(certificate);
                 }
 
                 if (Certificates.Count == 1)

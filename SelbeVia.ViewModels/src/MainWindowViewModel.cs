@@ -382,9 +382,9 @@ namespace SelbeVia.ViewModels
             try
             {
                 // Encapsulate the URL in Double Quotes to escape it
-                string oopausedURL = "\"" + url?.Replace("\"", "%22") + "\"";
+                string quotedUrl = "\"" + url?.Replace("\"", "%22") + "\"";
                 // open in IE always
-                Process.Start("IExplore.exe", oopausedURL);
+                Process.Start("IExplore.exe", quotedUrl);
                 return true;
             }
             catch

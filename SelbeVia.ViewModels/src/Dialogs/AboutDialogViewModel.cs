@@ -190,25 +190,25 @@ namespace SelbeVia.ViewModels.Dialogs
             return false;
         }
 
-        private static void AddFolderToZip(ZipFile f, string root, string folder)
+        private static void AddFolderToZip(ZipFile zipFile, string root, string folder)
         {
             string entry = folder.Substring(root.Length);
 
             if (entry.Length > 0)
             {
-                f.AddDirectory(entry);
+                zipFile.AddDirectory(entry);
             }
 
             foreach (string path in Directory.GetFiles(folder))
             {
                 entry = path.Substring(root.Length);
 
-                f.Add(path, entry);
+                zipFile.Add(path, entry);
             }
 
             foreach (string path in Directory.GetDirectories(folder))
             {
-                AddFolderToZip(f, root, path);
+                AddFolderToZip(zipFile, root, path);
             }
         }
 

@@ -180,7 +180,7 @@ namespace SelbeVia.ViewModels.Dialogs
 
         private static bool HasWritePermissionOnDirectory(string directory)
         {
-            bool flag = false;
+            bool hasPermission = false;
             string tempFileName = Path.Combine(directory, "tmpFile.txt");
 
             if (!Directory.Exists(directory))
@@ -198,15 +198,15 @@ namespace SelbeVia.ViewModels.Dialogs
                 if (File.Exists(tempFileName))
                 {
                     File.Delete(tempFileName);
-                    flag = true;
+                    hasPermission = true;
                 }
             }
             catch (Exception)
             {
-                flag = false;
+                hasPermission = false;
             }
 
-            return flag;
+            return hasPermission;
 
         }
 
