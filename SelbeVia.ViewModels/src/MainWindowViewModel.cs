@@ -149,8 +149,7 @@ namespace SelbeVia.ViewModels
             }
             catch (UnknownApplicationCodeException ex)
             {
-                LogEntryBuilder logEntryBuilder = _logger.Error($"Unknown application code: {ex.ApplicationCode}");
-                logEntryBuilder.Log();
+                _logger.Error($"Unknown application code: {ex.ApplicationCode}").Log();
                 _dialogService.ShowMessage(Strings.UnknownApplicationCode, Strings.IdentificationDialogTitle,
                     image: MessageDialogType.Error);
                 return false;
@@ -162,10 +161,10 @@ namespace SelbeVia.ViewModels
             }
             catch (Exception ex)
             {
-                LogEntryBuilder logEntryBuilder = _logger.Error(nameof(InitializeAsync))
+                _logger.Error(nameof(InitializeAsync))
                     .WithException(ex)
-                    .WithMessage("Error when checking the update");
-                logEntryBuilder.Log();
+                    .WithMessage("Error when checking the update")
+                    .Log();
             }
 
             await InitializeSettings();

@@ -221,7 +221,6 @@ namespace SelbeVia.ViewModels.Dialogs
 
             File.Copy(Path.Combine(sourcePath, "settings.json"), Path.Combine(destinationPath, "settings.json"), true);
             File.Copy(Path.Combine(sourcePath, "log.txt"), Path.Combine(destinationPath, "log.txt"), true);
-            string logPath = Path.Combine(sourcePath, "logs");
 
             foreach (var file in Directory.GetFiles(sourcePath, "log*.txt", SearchOption.AllDirectories))
             {
@@ -351,7 +350,7 @@ namespace SelbeVia.ViewModels.Dialogs
         {
             try
             {
-                var result = await _logExporter.PromptExportLogAsync();
+                await _logExporter.PromptExportLogAsync();
             }
             catch (Exception e)
             {
