@@ -29,8 +29,7 @@ namespace SelbeVia.App.Converters
 
 			if ( value is TimeSpan )
 			{
-				TimeSpan span = (TimeSpan)value;
-				time = span;
+				time = (TimeSpan)value;
 			}
 			else 
 				time = TimeSpan.FromSeconds(System.Convert.ToDouble(value));
