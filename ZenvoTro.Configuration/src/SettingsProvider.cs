@@ -213,13 +213,12 @@ namespace ZenvoTro.Configuration
 		private void LoadUsersSection(JObject settings, UsersSection usersSection)
 		{
 			var usersSettings = settings[UsersSectionName] ?? new JObject();
-			var allUsersSettings = usersSettings;
 			var defaultsForAllUsers = GetJObjectForUserDefaults(settings);
 
 			foreach (var section in usersSection)
 			{
 				var userId = section.Key;
-				var userSettings = (JObject)allUsersSettings[userId] ?? new JObject();
+				var userSettings = (JObject)usersSettings[userId] ?? new JObject();
 
 				foreach (var userSection in section.Value.Values)
 				{
@@ -237,19 +236,18 @@ namespace ZenvoTro.Configuration
 		private void SaveUsersSection(JObject settings, UsersSection usersSection)
 		{
 			var usersSettings = settings[UsersSectionName] ?? new JObject();
-			var allUsersSettings = usersSettings;
 
 			foreach (var section in usersSection)
 			{
 				var userId = section.Key;
-				var userSettings = (JObject)allUsersSettings[userId] ?? new JObject();
+				var userSettings = (JObject)usersSettings[userId] ?? new JObject();
 
 				foreach (var sectionIdAndSection in section.Value.Values)
 				{
 					SaveSection(userSettings, sectionIdAndSection);
 				}
 
-				allUsersSettings[userId] = userSettings;
+				usersSettings[userId] = userSettings;
 			}
 
 			settings[UsersSectionName] = usersSettings;
