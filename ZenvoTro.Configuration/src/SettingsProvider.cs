@@ -124,11 +124,11 @@ namespace ZenvoTro.Configuration
 			if (usersSettings == null)
 				usersSettings = new JObject();
 
-			var allUsersSettings = usersSettings[userId];
-			if (allUsersSettings == null)
-				allUsersSettings = new JObject();
+			var userSettings = usersSettings[userId];
+			if (userSettings == null)
+				userSettings = new JObject();
 
-			return (JObject)allUsersSettings;
+			return (JObject)userSettings;
 		}
 
 		private static JObject GetJObjectForUserDefaults(JObject settings)
@@ -242,9 +242,9 @@ namespace ZenvoTro.Configuration
 				var userId = section.Key;
 				var userSettings = (JObject)usersSettings[userId] ?? new JObject();
 
-				foreach (var sectionIdAndSection in section.Value.Values)
+				foreach (var userSection in section.Value.Values)
 				{
-					SaveSection(userSettings, sectionIdAndSection);
+					SaveSection(userSettings, userSection);
 				}
 
 				usersSettings[userId] = userSettings;
