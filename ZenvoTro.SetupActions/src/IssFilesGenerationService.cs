@@ -123,7 +123,7 @@ namespace ZenvoTro.SetupActions
                 if (optArg != null)
                 {
                     var name = optArg.Name;
-                    if (name.Equals("Action", StringComparison.InvariantCultureIgnoreCase))
+                    if (name.Equals(SetupInfo.ActionArgumentName, StringComparison.InvariantCultureIgnoreCase))
                     {
                         continue;
                     }

@@ -97,7 +97,7 @@ namespace ZenvoTro.SetupActions
 
                 var lastError = Marshal.GetLastWin32Error();
 
-                if (lastError != 122)   // ERROR_INSUFFICIENT_BUFFER
+                if (lastError != ERROR_INSUFFICIENT_BUFFER)
                 {
                     throw new Win32Exception(lastError);
                 }
@@ -133,11 +133,11 @@ namespace ZenvoTro.SetupActions
                     ref dialogSaveCredentials,
                     CredUiWinFlags.Generic);
 
-                if (result == 1223)     // ERROR_CANCELLED
+                if (result == ERROR_CANCELLED)
                 {
                     return null;
                 }
-                else if (result != 0)
+                else if (result != ERROR_SUCCESS)
                 {
                     throw new Win32Exception(result);
                 }
@@ -155,7 +155,7 @@ namespace ZenvoTro.SetupActions
 
                 var winError = Marshal.GetLastWin32Error();
 
-                if (winError != 122)   // ERROR_INSUFFICIENT_BUFFER
+                if (winError != ERROR_INSUFFICIENT_BUFFER)
                 {
                     throw new Win32Exception(winError);
                 }
