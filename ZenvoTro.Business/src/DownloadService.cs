@@ -52,7 +52,7 @@ namespace ZenvoTro.Business
 			_timeService = timeService;
 			_alternativeNameProvider = alternativeNameProvider;
 			_logger = loggerFactory.CreateLogger<DownloadService>();
-			CleanupStrategy = cleanupStrategy.GetDependencyOrDefault() ?? ResumptionInfoCleanupStrategy.KeepMostRecents(10000);
+			CleanupStrategy = cleanupStrategy.GetDependencyOrDefault() ?? ResumptionInfoCleanupStrategy.KeepMostRecents(ResumptionInfoCleanupStrategy.KeepMaxCountDefault);
 		}
 
 		/// <inheritdoc />
