@@ -57,14 +57,14 @@ namespace ZenvoTro.Business
 
         public virtual string GetUserAppDataPath()
         {
-            var roamingPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            return PathHelper.Combine(roamingPath, CompanyName, ProductName);
+            var appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            return PathHelper.Combine(appDataPath, CompanyName, ProductName);
         }
 
         public virtual string GetCommonAppDataPath()
         {
-            var roamingPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            return PathHelper.Combine(roamingPath, CompanyName, ProductName);
+            var appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            return PathHelper.Combine(appDataPath, CompanyName, ProductName);
         }
 
         protected static TValue ReadFromAttribute<TAttribute, TValue>(Assembly assembly, Func<TAttribute, TValue> getter) where TAttribute : Attribute

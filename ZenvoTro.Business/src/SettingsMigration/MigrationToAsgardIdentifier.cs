@@ -46,10 +46,10 @@ namespace ZenvoTro.Business.SettingsMigration
                     {
                         _logger.Info().WithMessage($"Settings migration to Asgard user identifier {asgardUserId} has started").Log();
                         var postfilesId = await _postfilesCommunicationService.GetLegacyUserIdAsync(cancellationToken);
-                        var jObject = GetUserJObject(settings, postfilesId);
-                        if (jObject?.Parent is JProperty postfilesIdProperty)
+                        var userSettings = GetUserJObject(settings, postfilesId);
+                        if (userSettings?.Parent is JProperty postfilesIdProperty)
                         {
-                            var asgardUserIdProperty = new JProperty(asgardUserId, jObject);
+                            var asgardUserIdProperty = new JProperty(asgardUserId, userSettings);
                             postfilesIdProperty.Replace(asgardUserIdProperty);
                             using (var output = new StreamWriter(await settingsFile.OpenWriteAsync()))
                             using (JsonWriter writer = new JsonTextWriter(output))
