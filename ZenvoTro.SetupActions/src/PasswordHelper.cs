@@ -14,10 +14,10 @@ namespace ZenvoTro.SetupActions
             }
 
             var clearBytes = Encoding.UTF8.GetBytes(clearText);
-            var hashedBytes = ProtectedData.Protect(clearBytes, null, DataProtectionScope.CurrentUser);
-            var hash = Convert.ToBase64String(hashedBytes);
+            var protectedBytes = ProtectedData.Protect(clearBytes, null, DataProtectionScope.CurrentUser);
+            var protectedText = Convert.ToBase64String(protectedBytes);
 
-            return hash;
+            return protectedText;
         }
 
         public static string Unprotect(string base64ProtectedText)
