@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
+using ZenvoTro.Communication.HttpHandlers;
 using ZenvoTro.Core.Business;
 using ZenvoTro.Core.Communication;
 using ZenvoTro.Core.Logging;
@@ -139,7 +140,7 @@ namespace ZenvoTro.Communication
         
         private static OAuthCredentialsContainer GetCredentialsContainerFromRequest(HttpRequestMessage request)
         {
-            if (request.Properties.TryGetValue("ZenvoTro.Communication.HttpHandlers.AuthenticationHandler.CredentialsContainer", out object credentials))
+            if (request.Properties.TryGetValue(AuthenticationHandler.CredentialsContainerPropertyKey, out object credentials))
             {
                 return credentials as OAuthCredentialsContainer;
             }

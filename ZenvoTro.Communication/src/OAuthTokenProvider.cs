@@ -7,6 +7,7 @@ using System.Net.Http.Formatting;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using ZenvoTro.Communication.CommunicationServices;
 using ZenvoTro.Communication.DTO;
 using ZenvoTro.Communication.HttpHandlers;
 using ZenvoTro.Communication.HttpHandlers.RequestLogging;
@@ -136,7 +137,7 @@ namespace ZenvoTro.Communication
         public async Task RevokeTokenAsync(OAuthCredentials currentCredentials, System.Threading.CancellationToken cancellationToken)
         {
             var baseUri = _connectionInfo.Value.BaseUri;
-            var apiContext = _apiContextResolver.ResolveApiContext("AuthApi");
+            var apiContext = _apiContextResolver.ResolveApiContext(AsgardExtraApiContexts.AuthApiContextName);
             var uri = new Uri(baseUri, $"{apiContext}tokens");
 
             var request = new HttpRequestMessage(HttpMethod.Delete, uri);
@@ -232,7 +233,7 @@ namespace ZenvoTro.Communication
 
             var client = new HttpClient(handler);
             client.DefaultRequestHeaders.UserAgent.ParseAdd(connectionInfo.UserAgent);
-            client.DefaultRequestHeaders.Add("X-DeviceId", connectionInfo.DeviceId);
+            client.DefaultRequestHeaders.Add(RestHeaders.DeviceId, connectionInfo.DeviceId);
 
             client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", _appInfoProvider.GetAuthorizationHeader());
 

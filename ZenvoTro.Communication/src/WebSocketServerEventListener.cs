@@ -75,7 +75,7 @@ namespace ZenvoTro.Communication
                     {
                         socket.Options.Proxy = _connectionInfo.Proxy;
                         socket.Options.SetRequestHeader("User-Agent", _connectionInfo.UserAgent);
-                        socket.Options.SetRequestHeader("X-DeviceId", _connectionInfo.DeviceId);
+                        socket.Options.SetRequestHeader(RestHeaders.DeviceId, _connectionInfo.DeviceId);
                         Uri uri = GetEventsUri(lastTag);
                         SetHeaderIfAny(socket, "Authorization", _connectionInfo.Authorization);
                         SetHeaderIfAny(socket, "Cookie", _connectionInfo.GetCookieHeader(uri));

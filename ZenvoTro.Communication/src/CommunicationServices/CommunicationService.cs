@@ -33,7 +33,7 @@ namespace ZenvoTro.Communication.CommunicationServices
     {
         public const string DefaultCollectionsJsonName = "$collection";
 
-        private const string CredentialsContainerPropertyName = "ZenvoTro.Communication.HttpHandlers.AuthenticationHandler.CredentialsContainer";
+        private const string CredentialsContainerPropertyName = AuthenticationHandler.CredentialsContainerPropertyKey;
 
         private readonly IPostFilesRelativeUrlFixer _postFilesRelativeUrlFixer;
         private readonly IAppInfoProvider _appInfoProvider;
@@ -68,7 +68,7 @@ namespace ZenvoTro.Communication.CommunicationServices
 
         public void InitializeDefaultContext()
         {
-            _apiContextResolver.SetApiContext("PublicAuth", AsgardExtraApiContexts.PublicAuthContextValue);
+            _apiContextResolver.SetApiContext(AsgardExtraApiContexts.PublicAuthContextName, AsgardExtraApiContexts.PublicAuthContextValue);
         }
 
         protected override Uri GetBaseAddress()
@@ -82,8 +82,8 @@ namespace ZenvoTro.Communication.CommunicationServices
         {
             base.ConfigureClient(client);
 
-            client.DefaultRequestHeaders.Add("X-Client-Id", _appInfoProvider.ClientId);
-            client.DefaultRequestHeaders.Add("X-DeviceId", DeviceId);
+            client.DefaultRequestHeaders.Add(RestHeaders.ClientId, _appInfoProvider.ClientId);
+            client.DefaultRequestHeaders.Add(RestHeaders.DeviceId, DeviceId);
         }
 
         public async Task<CollectionDTO<TItemDTO>> GetPagedCollectionAsync<TItemDTO>(IRequest<CollectionDTO<TItemDTO>> request, ParseError parseError, string collectionName = DefaultCollectionsJsonName, CancellationToken cancellationToken = new CancellationToken()) 

@@ -9,8 +9,8 @@ namespace ZenvoTro.Communication.Requests
     /// Request to resume uploading a file
     /// </summary>
     [HttpRequest("PUT", "postfiles", "v1/io/items/{Id}?offset={Offset}")]
-    [HttpHeader("X-Last-Modification-Date", "{ModificationDateUtc:yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffK}")]
-    [HttpHeader("X-Upload-Id", "{UploadId}")]
+    [HttpHeader(RestHeaders.LastModificationDate, "{ModificationDateUtc:yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffK}")]
+    [HttpHeader(RestHeaders.UploadId, "{UploadId}")]
     internal class ResumeUploadRequest : IRequest<ItemDTO>
     {
         [JsonIgnore]

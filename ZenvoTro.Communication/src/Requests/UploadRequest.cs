@@ -9,8 +9,8 @@ namespace ZenvoTro.Communication.Requests
     /// Request to upload a file
     /// </summary>
     [HttpRequest("POST", "postfiles", "v1/io/items/{ParentId}")]
-    [HttpHeader("X-Last-Modification-Date", "{ModificationDateUtc:yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffK}")]
-    [HttpHeader("X-Upload-Id", "{UploadId}")]
+    [HttpHeader(RestHeaders.LastModificationDate, "{ModificationDateUtc:yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffK}")]
+    [HttpHeader(RestHeaders.UploadId, "{UploadId}")]
     internal class UploadRequest : IRequest<ItemDTO>
     {
         [JsonIgnore]
