@@ -94,7 +94,7 @@ namespace ZenvoTro.Communication
                 }
             }
 
-            var info = new ProxyInfo
+            return new ProxyInfo
             {
                 ProfileGuid = proxy.GetProfileGuid(),
                 ProxyUri = proxyUri,
@@ -103,8 +103,6 @@ namespace ZenvoTro.Communication
                 Domain = cred.Domain,
                 Update = update
             };
-
-            return info;
         }
 
         public async Task PersistProxyCredentialsAsync(ProxyInfo info)

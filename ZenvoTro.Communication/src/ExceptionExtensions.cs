@@ -12,9 +12,9 @@ namespace ZenvoTro.Communication
             for (var ex = initialException; ex != null; ex = ex.InnerException)
             {
                 // Check if it is a network relative exception based on more or less "internal" calls
-            	if (ex.GetType().FullName == $"System.Net.Sockets.SocketException")
+            	if (ex.GetType().FullName == "System.Net.Sockets.SocketException")
             		return true;
-            	else if (ex is IOException && (ex.StackTrace?.Contains($"System.Net.ConnectStream") ?? false))
+            	else if (ex is IOException && (ex.StackTrace?.Contains("System.Net.ConnectStream") ?? false))
             		return true;
             	else if (ex is WebException && IsNetworkError(((WebException)ex).Status))
             		return true;

@@ -130,8 +130,7 @@ namespace ZenvoTro.Communication
                 })
             };
 
-            var tokenInfo = await GetOrRenewTokenAsync(request, currentCredentials.DisplayName, cancellationToken);
-            return tokenInfo;
+            return await GetOrRenewTokenAsync(request, currentCredentials.DisplayName, cancellationToken);
         }
 
         public async Task RevokeTokenAsync(OAuthCredentials currentCredentials, System.Threading.CancellationToken cancellationToken)
@@ -242,9 +241,7 @@ namespace ZenvoTro.Communication
 
         private static string GetLocale()
         {
-            var currentUiCultureName = CultureInfo.CurrentUICulture.Name;
-            var localeName = currentUiCultureName.Replace('-', '_');
-            return localeName;
+            return CultureInfo.CurrentUICulture.Name.Replace('-', '_');
         }
 
         protected async Task<OAuthCredentials> GetOrRenewTokenAsync(HttpRequestMessage request, string displayName, System.Threading.CancellationToken cancellationToken)
@@ -287,8 +284,7 @@ namespace ZenvoTro.Communication
         {
             try
             {
-                var error = await response.Content.ReadAsAsync<OAuthErrorDTO>(cancellationToken);
-                return error;
+                return await response.Content.ReadAsAsync<OAuthErrorDTO>(cancellationToken);
             }
             catch (Exception e)
             {

@@ -58,12 +58,10 @@ namespace ZenvoTro.Communication
                 return null;
             }
 
-            IWebProxy webProxy = new Proxy(CreateProxyUrl(proxyProfile), false, proxyProfile.Guid)
+            return new Proxy(CreateProxyUrl(proxyProfile), false, proxyProfile.Guid)
             {
                 Credentials = GetProxyCredentials(proxyProfile)
             };
-
-            return webProxy;
         }
 
         private static Uri CreateProxyUrl(ProxyProfile profile)
@@ -92,12 +90,10 @@ namespace ZenvoTro.Communication
 
             ICredentials credentials = GetProxyCredentials(proxyProfile);
 
-            IEnumerable<IWebProxy> proxies = proxyList.Select(c => new Proxy(new Uri(c), true, proxyProfile.Guid)
+            return proxyList.Select(c => new Proxy(new Uri(c), true, proxyProfile.Guid)
             {
                 Credentials = credentials
             });
-
-            return proxies;
         }
 
         public ProxyProfile GetProfileFromSettings(IReadOnlyServerSettingsProvider serverSettingsProvider)

@@ -198,7 +198,7 @@ namespace ZenvoTro.Communication.CommunicationServices
                     Workspace = workspace,
                 };
 
-                using (var response = await SendHttpAsync(client, request, new ParseError(ParseError), true, null, cancellationToken).ConfigureAwait(false))
+                using (var response = await SendHttpAsync(client, request, ParseError, true, null, cancellationToken).ConfigureAwait(false))
                 {
                     if (response.StatusCode == HttpStatusCode.NotFound)
                     {
@@ -231,10 +231,9 @@ namespace ZenvoTro.Communication.CommunicationServices
             var httpRequest = CreateHttpRequest(request);
             httpRequest.SetProperty(CredentialsContainerPropertyName, credentialsContainer);
 
-            var result = await GetResponseAsync<DetailedUserDTO>(httpRequest, new ParseError(ParseError), cancellationToken).ConfigureAwait(false);
+            var result = await GetResponseAsync<DetailedUserDTO>(httpRequest, ParseError, cancellationToken).ConfigureAwait(false);
             SetCredentials(credentialsContainer, false);
-            var user = MappingWithMapperInstanceExtensions.Map<DetailedUserDTO>(_mapper, result).To<DetailedUser>();
-            return user;
+            return MappingWithMapperInstanceExtensions.Map<DetailedUserDTO>(_mapper, result).To<DetailedUser>();
         }
 
         public Task LogoutAsync()
@@ -259,7 +258,7 @@ namespace ZenvoTro.Communication.CommunicationServices
             var request = new TestServerRequest();
             var httpRequest = CreateHttpRequest(request);
             configureRequest?.Invoke(httpRequest);
-            using (await GetResponseMessageAsync(client, httpRequest, new ParseError(ParseError), false, null, HttpCompletionOption.ResponseContentRead, cancellationToken).ConfigureAwait(false))
+            using (await GetResponseMessageAsync(client, httpRequest, ParseError, false, null, HttpCompletionOption.ResponseContentRead, cancellationToken).ConfigureAwait(false))
             {
             }
         }
