@@ -81,7 +81,7 @@ namespace ZenvoTro.Communication
             Type requestType = request.GetType();
 
             Uri finalUri = new Uri(baseUri, uri);   // Needed for relative URIs otherwise the QueryString method will throw a "Invalid URI: The URI is empty."
-            NameValueCollection json = finalUri.ParseQueryString();
+            NameValueCollection queryParams = finalUri.ParseQueryString();
 
             foreach (PropertyInfo property in requestType.GetProperties())
             {
@@ -100,11 +100,11 @@ namespace ZenvoTro.Communication
 
                 if (!valueIsDefault || !ignoreEmpty)
                 {
-                    json[jsonPropertyName] = Convert.ToString(propertyValue, CultureInfo.InvariantCulture);
+                    queryParams[jsonPropertyName] = Convert.ToString(propertyValue, CultureInfo.InvariantCulture);
                 }
             }
 
-            string query = json.ToString();
+            string query = queryParams.ToString();
             string result = new UriBuilder(finalUri) { Query = query }.Uri.PathAndQuery;
 
             if (!uri.StartsWith("/"))

@@ -52,8 +52,8 @@ namespace ZenvoTro.Communication.HttpHandlers
                         .WithMessage($"'{_provider}' can authenticate the request, trying")
                         .Log();
 
-                        HttpResponseMessage readdedResponse = await _provider.AuthenticateAndRetryAsync(request, header, base.SendAsync, cancellationToken);
-                        if (readdedResponse.StatusCode != System.Net.HttpStatusCode.Unauthorized)
+                        HttpResponseMessage retryResponse = await _provider.AuthenticateAndRetryAsync(request, header, base.SendAsync, cancellationToken);
+                        if (retryResponse.StatusCode != System.Net.HttpStatusCode.Unauthorized)
                         {
                             _logger
                             .Debug()
@@ -61,7 +61,7 @@ namespace ZenvoTro.Communication.HttpHandlers
                             .Log();
 
                             response.TryDispose();
-                            return readdedResponse;
+                            return retryResponse;
                         }
                         else
                         {
@@ -70,7 +70,7 @@ namespace ZenvoTro.Communication.HttpHandlers
                             .WithMessage($"'{_provider}' failed to authenticate the request")
                             .Log();
 
-                            readdedResponse.TryDispose();
+                            retryResponse.TryDispose();
                         }
                     }
                     else

@@ -28,23 +28,23 @@ namespace ZenvoTro.Communication.HttpHandlers.RequestLogging
 
 		public async void SignalEndOfLog(RequestLoggerData forLoggerData)
 		{
-			if (_waitingForSignal.TryRemove(forLoggerData, out var successfullyRemoved))
+			if (_waitingForSignal.TryRemove(forLoggerData, out var loggerData))
 			{
 				try
 				{
-					successfullyRemoved.RequestLogStream.Seek(0, SeekOrigin.Begin);
-					successfullyRemoved.ResponseLogStream.Seek(0, SeekOrigin.Begin);
-					using (var requestReader = new StreamReader(successfullyRemoved.RequestLogStream, Encoding.UTF8))
-					using (var responseReader = new StreamReader(successfullyRemoved.ResponseLogStream, Encoding.UTF8))
+					loggerData.RequestLogStream.Seek(0, SeekOrigin.Begin);
+					loggerData.ResponseLogStream.Seek(0, SeekOrigin.Begin);
+					using (var requestReader = new StreamReader(loggerData.RequestLogStream, Encoding.UTF8))
+					using (var responseReader = new StreamReader(loggerData.ResponseLogStream, Encoding.UTF8))
 					{
 						var requestMessage = await requestReader.ReadToEndAsync();
 						var responseMessage = await responseReader.ReadToEndAsync();
 						
 
 						var stringBuilder = new StringBuilder();
-						stringBuilder.Append(successfullyRemoved.RequestHeaders);
+						stringBuilder.Append(loggerData.RequestHeaders);
 						stringBuilder.Append(requestMessage.Replace("\0", ""));
-						stringBuilder.Append(successfullyRemoved.ResponseHeaders);
+						stringBuilder.Append(loggerData.ResponseHeaders);
 						stringBuilder.Append(responseMessage.Replace("\0", ""));
 						LogRequest(stringBuilder.ToString());
 					}
